@@ -188,7 +188,7 @@ public class ArcadeController : MonoBehaviour
             {
                 AudioPlayer.main.Play("Fart");
                 ParticleManager.main.Play("Blood", hit.transform.position);
-                CameraControl.main.Shake(2, 8);
+                CameraControl.main.StartCoroutine(CameraControl.main.Shake(2, 8));
                 yield return new WaitForSeconds(0.1f);
             }
             hit.Despawn();
@@ -245,7 +245,7 @@ public class ArcadeController : MonoBehaviour
         UpdateTxt();
     }
 
-    public void SetCurrency(float value, string type)
+    public void SetCurrency(float value, string type = "")
     {
         coins += value;
         UpdateTxt();
@@ -442,7 +442,7 @@ public class ArcadeController : MonoBehaviour
     /// the point and waits 0.7 s. While paused it only waits. endless keeps amount at 1, so it
     /// never ends. countEnemy adds 0.2 s per live enemy.
     /// </summary>
-    public IEnumerator SpawnOverTime(string[] spawns, int amount, float time, bool limitByWave, bool random, bool countEnemy, bool endless = false)
+    public IEnumerator SpawnOverTime(string[] spawns, int amount, float time = 0, bool limitByWave = false, bool random = false, bool countEnemy = false, bool endless = false)
     {
         int spawnId = amount;
         while (amount >= 0)

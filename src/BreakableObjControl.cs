@@ -134,9 +134,9 @@ public class BreakableObjControl : MonoBehaviour , ISpawnable
             case BreakType.life:
                 if(ArcadeController.manager.playerLife.life.x >= hitsNow )
                 {   
-                    // Negative damage goes through Hurt, so it is blocked during the player's hurt
+                    // The price goes through Hurt, so it is blocked during the player's hurt
                     // cooldown and when life is exactly 0.
-                    ArcadeController.manager.playerLife.Hurt(-hitsNow, transform.position, gameObject);
+                    ArcadeController.manager.playerLife.Hurt(hitsNow, transform.position, gameObject);
                     hitsNow = 0;
                     Break();
                 }

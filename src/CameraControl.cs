@@ -98,7 +98,7 @@ public class CameraControl : MonoBehaviour{
             bounds = bgBounds.bounds;
         } else {
             // Without a background the bounds are made very large so clamping has little effect.
-            bounds.SetMinMax(new Vector2(-100000f, 100000f), new Vector2(-100000f, 100000f));
+            bounds.SetMinMax(new Vector2(-100000f, -100000f), new Vector2(100000f, 100000f));
             bounds.extents.Set(10000f, 10000, 1f);
             bounds.center.Set(0f, 0f, 0f);
         }

@@ -51,7 +51,7 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
     /// <summary>
     /// set replaces the danger level; otherwise value is added to it.
     /// </summary>
-    public static void SetDanger(int value, bool set) { danger = set ? value : danger + value; }
+    public static void SetDanger(int value, bool set = false) { danger = set ? value : danger + value; }
 
     private void FixedUpdate() {
         if (!enabled) { return; }

@@ -67,7 +67,7 @@ public class LifeControl : MonoBehaviour, IDamage
             yield return new WaitForSeconds(speed);
         }
     }
-    public void Hurt(float damage, Vector3 position, GameObject source)
+    public void Hurt(float damage, Vector3 position, GameObject source = null)
     {
         // Damage is ignored during the cooldown, while disabled or once dead.
         if(!check || !enabled || life.x <= 0) return;

@@ -67,7 +67,7 @@ public class PegControl : MonoBehaviour
         if (checkRigi != null && !bouncelock)
         {
 
-            if (AngleCheck(transform.position, transform.position + checkRigi.velocity.normalized))
+            if (AngleCheck(transform.position, (Vector2)transform.position + checkRigi.velocity.normalized))
             {
 
                 AudioPlayer.main.Play(sfx);

@@ -95,9 +95,8 @@ public class PickUpPowerUp : PickupControl
             case PickType.life:
                 if (ArcadeController.manager.playerLife.life.x >= pickValue)
                 {
-                    // A negative amount is passed to Hurt to take pickValue from the player's
-                    // life.
-                    ArcadeController.manager.playerLife.Hurt(-pickValue, transform.position, gameObject);
+                    // Hurt takes pickValue from the player's life.
+                    ArcadeController.manager.playerLife.Hurt(pickValue, transform.position, gameObject);
                     Picked();
                     return true;
                 }

@@ -21,7 +21,7 @@ public class PowerUpManager : MonoBehaviour
     public static List<PowerUpObj> allPowups = new List<PowerUpObj>();
     /// <summary>
     /// Free slots left: the fixed cap minus the power-ups held now. Reads main, so it fails before
-    /// Start has set main.
+    /// Awake has set main.
     /// </summary>
     public static int PowLimit => main.powLimit - main.activePowups.Count;
 
@@ -30,6 +30,7 @@ public class PowerUpManager : MonoBehaviour
     [ContextMenu("Load PowUps")]
     void Awake()
     {
+        main = this;
         // allPowups is static and outlives scene reloads, so it is cleared before every reload to
         // avoid stale entries.
         allPowups.Clear();
@@ -38,8 +39,7 @@ public class PowerUpManager : MonoBehaviour
             if(!allPowups.Contains(powobj))
                 allPowups.Add(powobj);
 
-        // These AddPowUp calls go through the static main, which is set only in Start. They depend
-        // on main already pointing at a live manager.
+        // These AddPowUp calls go through the static main, set at the top of Awake.
         foreach(PowerUpObj powobj in powerObjToSet)
             AddPowUp(powobj);
     }
@@ -47,8 +47,6 @@ public class PowerUpManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // main is assigned here, after Awake, so static helpers called from other Awake methods
-        // see the previous value or null.
         main = this;
         powLimit = 5;
 

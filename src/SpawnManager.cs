@@ -82,7 +82,7 @@ public class SpawnManager : MonoBehaviour
         newObj.SetActive(false);
     }
 
-    public GameObject RespawnObj(string prefabName, Transform parent, Vector3 position)
+    public GameObject RespawnObj(string prefabName, Transform parent = null, Vector3 position = default)
     {
         spawn = null;
         // Reuse is matched by object name, which SpawnNewObj sets to the prefab name.

@@ -25,7 +25,7 @@ public class SpawnerControl : MonoBehaviour{
     public virtual IEnumerator SpawnOverTime(string[] spawns, Vector2[] spawnPoints, int amount, float time, bool levellimit, bool random, bool endless){
         // Endless mode holds amount at 1, so the loop only ends when the coroutine is stopped.
         while (amount > 0){
-            if(manager.gameState == ArcadeController.GameState.Running){
+            if(manager.gameState == ArcadeController.GameState.Play){
             int posId = Random.Range(0, spawnPoints.Length);
             // The random branch clamps to spawns.Length, not Length-1, so it reaches every index
             // Random.Range can return.

@@ -28,7 +28,7 @@ public class SpawnerWorldControl : SpawnerControl{
     public IEnumerator SpawnOverTime(string[] spawns, Vector2[] spawnPoints, float amount, float spawnTime, bool levellimit, bool random, bool endless){
         while (amount > 0){
             spawning = true;
-            if(ArcadeController.manager.gameState == ArcadeController.GameState.Running){
+            if(ArcadeController.manager.gameState == ArcadeController.GameState.Play){
             
             int posId = Random.Range(0, spawnPoints.Length);
             int spawnId = levellimit ? Mathf.Clamp(ArcadeController.manager.wave, 0, spawns.Length-1) : Mathf.Clamp(Random.Range(0, spawns.Length),0, spawns.Length-1);

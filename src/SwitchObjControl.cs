@@ -140,7 +140,7 @@ public class SwitchObjControl : MonoBehaviour
                 // life through Hurt.
                 if (lifeCheck != null && lifeCheck.life.x >= valueNow && !isOn)
                 {
-                    ArcadeController.manager.playerLife.Hurt(-valueNow, transform.position, gameObject);
+                    ArcadeController.manager.playerLife.Hurt(valueNow, transform.position, gameObject);
                     TurnOn();
                 }
                 else
