@@ -339,8 +339,8 @@ public class PowerUpManager : MonoBehaviour
         switch(effect.effect)
         {
             case "Reset":
-                // Restores each runtime effect from the asset's matching effect, by index. This
-                // also resets powUp to the asset's reference and sets useNow to 0.
+                // Restores each runtime effect from the asset's matching effect, by index, and sets
+                // useNow to 0.
                 if(effect.powUp.powObj != null)
                     for(int k = 0; k < effect.powUp.effectTypes.Length;k++)
                         effect.powUp.effectTypes[k].Reset(effect.powUp.powObj.effectTypes[k]);
@@ -604,7 +604,6 @@ public class EventEffect
     [ContextMenu("Reset")]
     public void Reset(EventEffect effect)
     {
-        powUp = effect.powUp;
         power = effect.power;
         timeUse = effect.timeUse;
         chance = effect.chance;
