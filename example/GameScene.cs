@@ -57,7 +57,7 @@ public static class GameScene
         Gun(gun);
         Host.AddResource("Prefabs", gun);
         var plat = Host.Asset("BasePlat");
-        Platform(plat, Vector2.zero, 4);
+        Platform(plat, Vector2.zero, 4).updateSpline = true;
         Host.AddResource("Prefabs", plat);
         var deco = Host.Asset("SpriteDeco");
         deco.AddComponent<SpriteRenderer>().sprite = blank;
@@ -192,17 +192,25 @@ public static class GameScene
         return gun;
     }
 
-    static void Platform(GameObject o, Vector2 position, float width)
+    // A platform whose sprite shape spans width; its top edge is what the player walks and spawns stand on.
+    static BasePlataform Platform(GameObject o, Vector2 position, float width)
     {
         o.tag = "Floor";
         o.layer = 6;
         o.transform.localPosition = position;
         var plat = o.AddComponent<BasePlataform>();
+        var shape = Child(o, "Floor").AddComponent<SpriteShapeController>();
+        foreach (var corner in new[] { new Vector2(-0.5f, -0.5f), new Vector2(-0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, -0.5f) })
+        {
+            plat.ogSpline.InsertPointAt(plat.ogSpline.GetPointCount(), corner);
+            shape.spline.InsertPointAt(shape.spline.GetPointCount(), new Vector2(corner.x * width, corner.y));
+        }
+        plat.shapes = new[] { shape };
+        plat.grid = 1;
+        plat.sizeX = width - 1;
         plat.platPoints = new List<Vector2> { new Vector2(-width / 2, 0.5f), new Vector2(width / 2, 0.5f) };
         o.GetComponent<EdgeCollider2D>().SetPoints(plat.platPoints);
-        plat.sizeX = width;
-        plat.sizeY = 1;
-        plat.grid = 1;
+        return plat;
     }
 
     static void Level(string name, string next, string loop, LevelTheme theme, List<string> drops, params string[][] waves)

@@ -112,6 +112,7 @@ namespace UnityEngine.U2D
         public void Clear() => points.Clear();
     }
 
+    [RequireComponent(typeof(SpriteShapeRenderer))]
     public class SpriteShapeController : Behaviour
     {
         public Spline spline = new Spline();
