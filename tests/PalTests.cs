@@ -1,0 +1,57 @@
+using UnityEngine;
+using Xunit;
+
+// Job 20: the companion follows, jumps, charges, shoots enemies seen through its relay, dies and revives.
+public class PalTests : GameTest
+{
+    [Fact]
+    public void TheCompanionMovesJumpsShootsDiesAndRevives()
+    {
+        var pal = Make<PalControl>("Pal");
+        pal.transform.position = new Vector3(0, -3.3f);
+        pal.rigi = pal.gameObject.AddComponent<Rigidbody2D>();
+        pal.anim = pal.gameObject.AddComponent<Animator>();
+        pal.trigger = pal.gameObject.AddComponent<CircleCollider2D>();
+        pal.target = new GameObject("PalTarget");
+        pal.dying = true;
+        var bark = Make<ProjectileControl>("Bark");
+        bark.rigi = bark.gameObject.AddComponent<Rigidbody2D>();
+        bark.speed = 5;
+        bark.maxLifeTime = 2;
+        bark.gameObject.SetActive(false);
+        pal.bullets.Add(bark);
+        var sight = Make<CollisionRelay>("Sight");
+        sight.relayObj = pal.gameObject;
+        sight.key = "Target";
+        Host.Step();
+        Assert.Same(pal.target.transform, CameraControl.main.targetObj);
+        Assert.Equal(0, pal.isGrounded);
+
+        Input.SetButton("Horizontal", true);
+        Input.SetAxis("Horizontal", 1);
+        Host.Step(10);
+        Input.SetButton("Horizontal", false);
+        Assert.True(pal.rigi.velocity.x > 0);
+        Input.SetButton("Jump", true);
+        Host.Step();
+        Assert.Equal(pal.jump, pal.rigi.velocity.y);
+
+        var enemy = Spawn<EnemyControl>("Enemy", new Vector2(4, -3));
+        sight.SendMessage("OnTriggerStay2D", enemy.GetComponent<Collider2D>());
+        Assert.False(bark.gameObject.activeSelf);
+        Run(1.2f);
+        sight.SendMessage("OnTriggerStay2D", enemy.GetComponent<Collider2D>());
+        Assert.True(bark.gameObject.activeSelf);
+        Assert.True(pal.anim.GetBool("Charge"));
+        Assert.InRange(pal.charge, 0, 0.1f);
+
+        pal.transform.position = new Vector3(8, 8);
+        pal.rigi.velocity = Vector2.zero;
+        pal.Hurt(10, Vector3.zero, enemy.gameObject);
+        Assert.False(pal.rigi.simulated);
+        Assert.True(pal.anim.GetBool("Dead"));
+        Run(1.1f);
+        Assert.Equal(pal.maxLife, pal.life);
+        Assert.Equal(new Vector3(0, -3.3f), pal.transform.position);
+    }
+}
