@@ -51,8 +51,8 @@ public static class GameScene
         var shopPickup = Pickup<PickUpPowerUp>("PickUpPowerUp", PickupControl.pickType.powerUp, "Confetti");
         shopPickup.icon = Child(shopPickup.gameObject, "Icon").AddComponent<SpriteRenderer>();
         shopPickup.typePick = PickUpPowerUp.PickType.coin;
-        Gate("ExpGate", "ExpGate");
-        Gate("ExitGate", "NextLevel");
+        Gate("ExpGate", "ExpGate", true);
+        Gate("ExitGate", "NextLevel", false);
         var gun = Host.Asset("Gun2");
         Gun(gun);
         Host.AddResource("Prefabs", gun);
@@ -270,15 +270,23 @@ public static class GameScene
         return pickup;
     }
 
-    // A gate the player opens by touch, calling an event by name.
-    static void Gate(string name, string callEvent)
+    // A gate the player opens by touch, calling an event by name; a gate used once goes back to the pool.
+    static void Gate(string name, string callEvent, bool once)
     {
         var o = Host.Asset(name);
         var gate = o.AddComponent<SwitchObjControl>();
         var caller = o.AddComponent<SimpleEventCaller>();
-        o.AddComponent<BoxCollider2D>().isTrigger = true;
+        o.AddComponent<BoxCollider2D>();
         o.AddComponent<SpriteRenderer>();
         gate.onTurnOn.AddListener(() => caller.CallEvent(callEvent));
+        if (once)
+        {
+            gate.onTurnOn.AddListener(gate.Reset);
+            var pickup = o.AddComponent<PickupControl>();
+            pickup.type = PickupControl.pickType.powerUp;
+            pickup.pickTarget = "Player";
+            pickup.rigi = o.GetComponent<Rigidbody2D>();
+        }
         Host.AddResource("Prefabs", o);
     }
 

@@ -39,7 +39,7 @@ public class EconomyTests : GameTest
         Assert.NotNull(GameObject.Find("ExpGate"));
         Assert.Equal("<incr>X1.5", Hud("ExpTxt"));
         Run(4.5f);
-        Assert.Equal(4, Count<PickupControl>());
+        Assert.Equal(4, System.Array.FindAll(UnityEngine.Object.FindObjectsOfType<PickupControl>(), p => p.name.StartsWith("PickUp")).Length);
         Game.SetExp(1);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<SwitchObjControl>(), s => s.name == "ExpGate");
     }
@@ -48,7 +48,9 @@ public class EconomyTests : GameTest
     public void TheExpGateOpensTheShopWhereAPickIsBoughtAndTheComboSpent()
     {
         Game.SetExp(15);
-        Enter(GameObject.Find("ExpGate").transform, Player);
+        var gate = GameObject.Find("ExpGate");
+        Touch(gate.transform, Player);
+        Assert.False(gate.activeSelf);
         var shop = PowerUpOption.main;
         Assert.Equal(ArcadeController.GameState.Pause, Game.gameState);
         Assert.Equal(2, Player.level);
@@ -66,6 +68,8 @@ public class EconomyTests : GameTest
         Assert.Equal(ArcadeController.GameState.Play, Game.gameState);
         Assert.Equal(Player.ExpMax * 0.5f, Player.expNow, 3);
         Assert.False(shop.popupGroup.interactable);
+        Game.SetExp(Player.ExpMax);
+        Assert.Same(gate, GameObject.Find("ExpGate"));
     }
 
     [Fact]

@@ -98,7 +98,7 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void ClearingALevelShakesTheCameraClearsTheBoardAndLoadsTheNextAtWaveOne()
+    public void TheExitGateClearsTheLevelShakingTheCameraAndLoadsTheNextAtWaveOne()
     {
         Run(9);
         var enemy = Spawn<EnemyControl>("Enemy", (Vector2)Player.transform.position);
@@ -106,8 +106,8 @@ public class RunTests : GameTest
         Assert.True(enemy.visible);
         CameraControl.main.SetStop();
         Vector3 camera = CameraControl.main.transform.position;
-        Game.GameWin();
-        Host.Step(3);
+        Touch(SpawnManager.main.RespawnObj("ExitGate", Game.gameLevel.enemies).transform, Player);
+        Host.Step(4);
         Assert.NotEqual(camera, CameraControl.main.transform.position);
         Assert.True(TransitionManager.main.wiping || Count<EnemyControl>() > 0);
         Run(5);
