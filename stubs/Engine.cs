@@ -419,14 +419,12 @@ namespace UnityEngine
         public static float time => (float)Engine.time;
         public static float deltaTime => Engine.deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount => Engine.frameCount;
     }
 
     public static class Debug
     {
-        // The editor's console is not rebuilt: logs are dropped, errors go to the error stream.
+        // The editor's console is not rebuilt: logs are dropped.
         public static void Log(object message) { }
-        public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 
     public static class Resources

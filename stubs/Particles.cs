@@ -88,7 +88,6 @@ namespace UnityEngine
             public float constantMin, constantMax;
             public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
-            public float constant => constantMax;
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
             internal float Evaluate() => Random.Range(constantMin, constantMax);
         }
@@ -115,7 +114,6 @@ namespace UnityEngine
             public int burstCount => system.bursts.Length;
             public void SetBursts(Burst[] newBursts) => system.bursts = (Burst[])newBursts.Clone();
             public void SetBurst(int index, Burst burst) => system.bursts[index] = burst;
-            public Burst GetBurst(int index) => system.bursts[index];
         }
 
         public struct VelocityOverLifetimeModule

@@ -26,10 +26,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
         public abstract Bounds bounds { get; }
-        protected Vector2 Center => transform.position + (Vector3)Vector3.Scale(transform.lossyScale, offset);
         protected float Scale => Math.Max(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y));
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
             => enabled && Physics2D.Colliders(layerMask).Any(c => c.gameObject != gameObject && c.bounds.Intersects(bounds));
@@ -38,13 +36,13 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        public override Bounds bounds => new Bounds(Center, Vector3.Scale(size, new Vector3(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y))));
+        public override Bounds bounds => new Bounds(transform.position, Vector3.Scale(size, new Vector3(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y))));
     }
 
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
-        public override Bounds bounds => new Bounds(Center, Vector2.one * radius * 2 * Scale);
+        public override Bounds bounds => new Bounds(transform.position, Vector2.one * radius * 2 * Scale);
     }
 
     public class EdgeCollider2D : Collider2D
@@ -60,7 +58,7 @@ namespace UnityEngine
         {
             get
             {
-                var world = points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray();
+                var world = points.Select(p => (Vector2)transform.TransformPoint(p)).ToArray();
                 var b = new Bounds();
                 b.SetMinMax(new Vector2(world.Min(p => p.x), world.Min(p => p.y)) - Vector2.one * edgeRadius,
                     new Vector2(world.Max(p => p.x), world.Max(p => p.y)) + Vector2.one * edgeRadius);
@@ -81,8 +79,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; }
         public Transform transform => gameObject.transform;
-        public Collider2D collider => gameObject.GetComponent<Collider2D>();
-        public Rigidbody2D rigidbody => gameObject.GetComponent<Rigidbody2D>();
         public Vector2 relativeVelocity { get; }
         public ContactPoint2D[] contacts { get; }
         public Collision2D(GameObject other, Vector2 relativeVelocity = default, params ContactPoint2D[] contacts)
@@ -99,7 +95,6 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider == null ? null : collider.transform;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 

@@ -14,8 +14,6 @@ namespace UnityEngine
         public void SetInt(string property, int value) => properties[property] = value;
         public void SetVector(string property, Vector4 value) => properties[property] = value;
         public float GetFloat(string property) => properties.TryGetValue(property, out var v) && v is float f ? f : 0;
-        public int GetInt(string property) => properties.TryGetValue(property, out var v) && v is int i ? i : 0;
-        public Vector4 GetVector(string property) => properties.TryGetValue(property, out var v) && v is Vector4 w ? w : default;
     }
 
     public abstract class Renderer : Behaviour
@@ -73,7 +71,6 @@ namespace UnityEngine
         // A trigger stays set, read back with GetBool.
         public void SetTrigger(string name) => parameters[name] = true;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
         public void Play(int stateNameHash, int layer, float normalizedTime) => state = new AnimatorStateInfo { fullPathHash = stateNameHash, normalizedTime = normalizedTime };
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
     }

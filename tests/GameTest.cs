@@ -31,6 +31,8 @@ public abstract class GameTest : IDisposable
         GameScene.Setup();
         before?.Invoke();
         SceneManager.LoadScene(GameScene.Name);
+        // The game seeds its random draws with today's date; a fixed seed keeps each test's run the same.
+        UnityEngine.Random.InitState(1);
         Host.Step();
     }
 
