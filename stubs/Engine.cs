@@ -303,7 +303,7 @@ namespace UnityEngine
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from && !(from is Transform)) Serializer.CopyFields(from, pair.Value, map);
             copy.name = source.name + "(Clone)";
-            copy.transform.SetParent(parent, false);
+            copy.transform.parentTransform = parent;
             if (place != null)
             {
                 copy.transform.position = place.Value.position;
@@ -311,6 +311,8 @@ namespace UnityEngine
             }
             copy.asset = false;
             if (parent == null) roots.Add(copy);
+            else parent.children.Add(copy.transform);
+            // Awake and OnEnable come once the copy stands in place, as in Unity.
             if (copy.Live) Activate(copy);
             return (T)map[original];
         }
