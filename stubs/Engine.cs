@@ -111,11 +111,12 @@ namespace UnityEngine
             if (pendingScene != null) LoadScene(pendingScene);
         }
 
-        static bool Runs(MonoBehaviour script) => script.started && script.enabledFlag && script.gameObject.Live && !script.destroyed;
+        static bool Ready(MonoBehaviour script) => script.enabledFlag && script.gameObject.Live && !script.destroyed;
+        static bool Runs(MonoBehaviour script) => script.started && Ready(script);
         static void RunStarts()
         {
             foreach (var script in LiveScripts())
-                if (!script.started && script.enabledFlag && script.gameObject.Live && !script.destroyed)
+                if (!script.started && Ready(script))
                 {
                     script.started = true;
                     Send(script, "Start");
