@@ -237,6 +237,7 @@ public static class GameScene
         var body = enemy.AddComponent<Rigidbody2D>();
         enemy.AddComponent<CircleCollider2D>();
         enemy.AddComponent<SpriteRenderer>();
+        enemy.AddComponent<FxControl>();
         var control = enemy.AddComponent<EnemyControl>();
         control.rigi = body;
         control.anim = enemy.AddComponent<Animator>();

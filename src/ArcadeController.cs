@@ -23,7 +23,7 @@ public class ArcadeController : MonoBehaviour
     public WorldControl gameLevel;
     string nextLevelSet;
     public PlayerControl player;
-    public float combo = 0;
+    public float combo = 1;
 
     public float waveLerp = 0;
 
@@ -173,9 +173,9 @@ public class ArcadeController : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the board one visible enemy at a time, with effects and 0.1 s between each. If
-    /// SpawnManager has no next level, it fires GameWin on the hub and stops there. Otherwise it
-    /// wipes to the next level and resumes at wave 1.
+    /// Clears the board one visible enemy at a time, with effects and 0.1 s between each, and
+    /// returns the exit gate to the pool. If SpawnManager has no next level, it fires GameWin on
+    /// the hub and stops there. Otherwise it wipes to the next level and resumes at wave 1.
     /// </summary>
     IEnumerator GameWin(string nextLevel)
     {
@@ -193,6 +193,8 @@ public class ArcadeController : MonoBehaviour
             }
             hit.Despawn();
         }
+        GameObject gate = GameObject.Find("ExitGate");
+        if (gate != null) SpawnManager.Despawn(gate);
 
         if (!next) { EventManager.main.Invoke("GameWin", 0.25f); yield break; }
         TransitionManager.main.WipeConfig(0.1f, 2, playerMotion.transform);

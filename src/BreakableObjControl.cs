@@ -117,8 +117,11 @@ public class BreakableObjControl : MonoBehaviour , ISpawnable
                 InvokeRepeating("Hit", 0, time);
                 break;
             case BreakType.exp:
-                // Exp blocks check the player's exp but take none of it.
-                if(ArcadeController.manager.player.expNow >= hitsNow) Break();
+                if(ArcadeController.manager.player.expNow >= hitsNow)
+                {
+                    ArcadeController.manager.SetExp(-hitsNow);
+                    Break();
+                }
                 else AudioPlayer.main.Play("Tap_Wrong");
                 break;
             case BreakType.coin:
@@ -143,10 +146,9 @@ public class BreakableObjControl : MonoBehaviour , ISpawnable
                 else AudioPlayer.main.Play("Tap_Wrong");
                 break;
             case BreakType.item:
-                if(PowerUpManager.PowLimit >= hitsNow )
+                if(PowerUpManager.main.activePowups.Count >= hitsNow )
                 {   
-                    // This picks a random active power-up, so the list must not be empty when the
-                    // limit check passes.
+                    // The price is the number of power-ups held; one of them, at random, is paid.
                     PowerUpManager.RemovePowUp(PowerUpManager.main.activePowups[Random.Range(0, PowerUpManager.main.activePowups.Count)]);
                     hitsNow = 0;
                     Break();

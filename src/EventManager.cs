@@ -15,6 +15,12 @@ public class EventManager : MonoBehaviour
     private void Awake()
     {
         main = this;
+        // A new scene's manager drops the listeners of the scene that went before it.
+        eventDictionary.Clear();
+        onInputDown = onInputHold = onInputHoldSwipe = onInputTap = onMenuOn = onMenuOff = onPause = onUnPause = null;
+        onSaveData = onLevelUp = onLevelExit = onRestart = onCombo = onToolChange = null;
+        onInputDir = null;
+        onInputUp = null;
     }
 
     private void Start()

@@ -210,7 +210,8 @@ public class PalControl : MonoBehaviour, IDamage, ICollidable
         switch (keyword)
         {
             case "TrigEnter":
-                if (collision.gameObject.CompareTag("Floor") && collision.contacts[0].point.y < rigi.position.y)
+                // A relayed trigger passes the collider: only floor whose top is below the body counts.
+                if (collider.gameObject.CompareTag("Floor") && collider.bounds.max.y < rigi.position.y)
                 {
                     Land();
                 }

@@ -76,10 +76,10 @@ public class PickUpPowerUp : PickupControl
             default:
                 Picked();
                 return true;
-            // Experience is only checked here, not deducted; Picked runs without charging it.
             case PickType.exp:
                 if (ArcadeController.manager.player.expNow >= pickValue)
                 {
+                    ArcadeController.manager.SetExp(-pickValue);
                     Picked();
                     return true;
                 }
@@ -102,9 +102,9 @@ public class PickUpPowerUp : PickupControl
                 }
                 break;
             case PickType.item:
-                // Compares free slots to the price, then gives up the oldest active power-up as
-                // payment.
-                if (PowerUpManager.PowLimit >= pickValue)
+                // Compares the power-ups held to the price, then gives up the oldest active power-up
+                // as payment.
+                if (PowerUpManager.main.activePowups.Count >= pickValue)
                 {
                     PowerUpManager.RemovePowUp(PowerUpManager.main.activePowups[0]);
                     Picked();

@@ -155,7 +155,7 @@ public class PowerUpManager : MonoBehaviour
 
     public void ShowInfo(Transform display)
     {
-        TriggerDisplay(display);
+        StartCoroutine(TriggerDisplay(display));
 
         // When paused, clicking a slot toggles its sell selection. Otherwise it only shows the
         // item's description.
@@ -178,11 +178,11 @@ public class PowerUpManager : MonoBehaviour
                 displaySelect.SetColor(new Color(0.89f,0.5f,0.17f,1f),"Select");
                 extraDisplay.images[0].gameObject.GetComponent<Animator>().SetBool("Active",true);
                 
-                // The sell price shown is half the asset's base cost, rounded to a whole number.
+                // The sell price shown is half the held power-up's cost, rounded to a whole number.
                 // Example: cost 25 shows 13.
                 extraDisplay.SetText(
                     "<sprite name=DogCoin> " +
-                    (activePowups[display.GetSiblingIndex()].powObj.cost * 0.5f).ToString("F0"),"SellTxt"
+                    (activePowups[display.GetSiblingIndex()].cost * 0.5f).ToString("F0"),"SellTxt"
                 );
             }
         }
@@ -209,7 +209,7 @@ public class PowerUpManager : MonoBehaviour
             ParticleManager.main.Play("CoinSplash",displaySelect.transform.position,Vector2.zero);
             // The refund uses the same half-cost rule as the price shown, so both must change
             // together. displaySelect must be set, or IndexOf returns -1 and the indexer throws.
-            gameManager.coins += (activePowups[displays.IndexOf(displaySelect)].powObj.cost * 0.5f);
+            gameManager.coins += (activePowups[displays.IndexOf(displaySelect)].cost * 0.5f);
             RemovePowUp(activePowups[displays.IndexOf(displaySelect)]);
             extraDisplay.images[0].gameObject.GetComponent<Animator>().SetBool("Active",false);
             displaySelect = null;
@@ -353,7 +353,7 @@ public class PowerUpManager : MonoBehaviour
             break;
             case "PlayerJump":
                 // A second chance roll, this time out of 0 to 1, after the general one.
-                if(effect.chance < UnityEngine.Random.Range(0f,1f))
+                if(UnityEngine.Random.Range(0f,1f) < effect.chance)
                     ArcadeController.manager.playerMotion.Jump();
             break;
             case "PlayerDamageAdd":
@@ -781,8 +781,7 @@ public class PowerUpClass
 
     void Kill()
     {
-        // UnSubscribe runs here and again inside RemovePowUp, so UnSub effects may fire twice.
-        UnSubscribe();
+        // RemovePowUp unsubscribes the power-up.
         PowerUpManager.RemovePowUp(this);
     }
 }

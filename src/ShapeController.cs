@@ -24,7 +24,7 @@ public class ShapeController : MonoBehaviour
     public void LoadShapes()
     {
         // Reads the first shape's points into ogSpline.
-        if (shapes.Length == 0 || updateSpline)
+        if (shapes.Length > 0 && updateSpline)
         {
             ogSpline.Clear();
             for (int p = 0; p < shapes[0].spline.GetPointCount(); p++)

@@ -27,6 +27,7 @@ public class SpawnManager : MonoBehaviour
 		}
 
         prefabs.Clear();
+        spawned.Clear();
         Object[] resourcePrefabs = Resources.LoadAll(PathLimit, typeof(GameObject));
         foreach (GameObject resource in resourcePrefabs)
         {

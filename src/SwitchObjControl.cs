@@ -38,8 +38,10 @@ public class SwitchObjControl : MonoBehaviour
         isOn = false;
         valueNow = value;
         rigi.simulated = true;
-        gameObject.SetActive(true);
+        // A switch waiting in the pool stays there.
+        if (!SpawnManager.spawned.Contains(gameObject)) gameObject.SetActive(true);
         TurnOff();
+        Display();
     }
 
     [ContextMenu("TurnOn")]

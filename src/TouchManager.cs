@@ -44,11 +44,11 @@ public class TouchManager : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         // Each axis is scaled by 35% of the usable screen before normalising, so the result is a
         // unit direction or zero.
         directionClamp.Set(directionRaw.x/(screenEdit.x*.35f), directionRaw.y/(screenEdit.y*.35f), 0);
+        // Past a quarter of the scaled range the pointer swipes and suppresses hold.
+        bool swipe = directionClamp.magnitude > .25f;
         directionClamp = directionClamp.normalized;
 
-        // After normalising the magnitude is 1 whenever the pointer is off centre, so any offset
-        // counts as a swipe and suppresses hold.
-        if(directionClamp.magnitude > .25f)
+        if(swipe)
         {
             EventManager.InputHoldSwipe();
             return;

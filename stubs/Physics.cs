@@ -17,7 +17,8 @@ namespace UnityEngine
             get => transform.position;
             set => transform.position = new Vector3(value.x, value.y, transform.position.z);
         }
-        public void AddForce(Vector2 force) => velocity += force / mass;
+        // ForceMode2D.Force, Unity's default: the force acts for one fixed step.
+        public void AddForce(Vector2 force) => velocity += force * Time.fixedDeltaTime / mass;
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers) => gameObject.GetComponents<Collider2D>().Any(c => c.IsTouchingLayers(layerMask));
     }
 

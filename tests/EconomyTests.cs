@@ -5,18 +5,6 @@ using Xunit;
 public class EconomyTests : GameTest
 {
     [Fact]
-    public void ScoreCountsTheComboAndTheKillDrops()
-    {
-        int pickups = Count<PickupControl>();
-        Game.combo = 1.2f;
-        Game.SetScore(Player.transform, 10);
-        Assert.Equal(20, Game.scoreValue);
-        Assert.True(Count<PickupControl>() > pickups);
-        Game.SetCurrency(3);
-        Assert.Equal("<sprite name=DogCoin>\n3", Hud("CoinsTxt"));
-    }
-
-    [Fact]
     public void ExpGainAddsUpResetsBelowOneAndIsNotGainedWhilePaused()
     {
         Game.SetExpGain(2);

@@ -12,15 +12,17 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void DeathGivesScoreAndDrops()
+    public void DeathGivesScoreTimesTheRoundedUpComboAndDrops()
     {
         var enemy = Enemy(new Vector2(3, 0));
         int pickups = Count<PickupControl>();
-        Game.combo = 1.2f;
         enemy.GetComponent<LifeControl>().Hurt(10, Vector3.zero);
-        Assert.Equal(6, Game.scoreValue);
+        Assert.Equal(3, Game.scoreValue);
         Assert.False(enemy.gameObject.activeSelf);
         Assert.True(Count<PickupControl>() > pickups);
+        Game.combo = 1.2f;
+        Enemy(new Vector2(3, 0)).GetComponent<LifeControl>().Hurt(10, Vector3.zero);
+        Assert.Equal(9, Game.scoreValue);
     }
 
     [Fact]
@@ -74,8 +76,9 @@ public class EnemyTests : GameTest
         var wall = Make<BoxCollider2D>("Wall");
         wall.tag = "Wall";
         enemy.rigi.velocity = new Vector2(2, 0);
-        Touch(enemy, wall);
+        Touch(enemy, wall, default, new ContactPoint2D(enemy.rigi.position + Vector2.right * 0.5f, Vector2.left));
         Assert.Equal(new Vector2(-6, 3), enemy.rigi.velocity);
+        Assert.Equal(enemy.rigi.position + new Vector2(-6, -3), enemy.targetPos);
     }
 
     [Fact]

@@ -52,7 +52,6 @@ public class EventTests : GameTest
     public void DateCooldownsAreKeptInPrefs()
     {
         var clock = Make<TimeManager>();
-        Assert.Same(clock, TimeManager.main);
         Assert.True(clock.CheckDate("gift", 1, 0));
         Assert.False(clock.CheckDate("gift", 1, 0));
         PlayerPrefs.SetString("gift", (DateTime.Now.Ticks - 1).ToString());
@@ -62,9 +61,11 @@ public class EventTests : GameTest
     }
 
     [Fact]
-    public void TheSceneReloads()
+    public void TheSceneReloadsAsAFreshStart()
     {
         var loader = Make<SceneLoader>();
+        SpawnManager.Despawn(SpawnManager.main.RespawnObj("Enemy"));
+        Game.StoreOpen();
         Host.Step();
         ArcadeController before = Game;
         loader.Reload();
@@ -72,14 +73,27 @@ public class EventTests : GameTest
         Assert.False(before);
         Assert.NotSame(before, Game);
         Assert.Equal("Intro_Farm", Game.gameLevel.name);
+
+        // The old scene's listeners and pooled objects are gone: the shop opens once, its first
+        // reroll free, and an enemy is reused.
+        Game.coins = 10;
+        EventManager.Trigger("ExpGate");
+        Assert.Equal(10, Game.coins);
+        Assert.Equal(2, Player.level);
+        Assert.True(PowerUpOption.main.gameObject.activeSelf);
+        var enemy = SpawnManager.main.RespawnObj("Enemy");
+        SpawnManager.Despawn(enemy);
+        Assert.Same(enemy, SpawnManager.main.RespawnObj("Enemy"));
     }
 
     [Fact]
-    public void AnAnimatorStartsAtARandomPoint()
+    public void AnimatorsStartAtRandomPoints()
     {
-        var animator = Make<Animator>();
-        animator.gameObject.AddComponent<AnimatorRandomizer>();
+        var animators = new[] { Make<Animator>(), Make<Animator>() };
+        foreach (var animator in animators) animator.gameObject.AddComponent<AnimatorRandomizer>();
         Host.Step();
-        Assert.NotEqual(0, animator.GetCurrentAnimatorStateInfo(0).normalizedTime);
+        float first = animators[0].GetCurrentAnimatorStateInfo(0).normalizedTime;
+        Assert.InRange(first, 0, 1);
+        Assert.NotEqual(first, animators[1].GetCurrentAnimatorStateInfo(0).normalizedTime);
     }
 }

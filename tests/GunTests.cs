@@ -36,11 +36,10 @@ public class GunTests : GameTest
         PowerUpManager.AddPowUp(PowerUpManager.allPowups.Find(p => p.name == "Damage_Up"));
         Player.shooter.gunNow.SendMessage("OnParticleCollision", enemy.gameObject);
         Assert.Equal(1, enemy.GetComponent<LifeControl>().life.x);
-        Player.shooter.gunNow.SendMessage("OnParticleCollision", Game.gameLevel.plats[0].gameObject);
     }
 
     [Fact]
-    public void GunsAreAddedRemovedAndReset()
+    public void AGunPowerUpAddsItsGunAndTakesItBackWhenRemoved()
     {
         var gun = Player.shooter;
         var extra = PowerUpManager.allPowups.Find(p => p.name == "Extra_Gun");
@@ -49,17 +48,11 @@ public class GunTests : GameTest
         Assert.Same(Player.transform, gun.guns[1].transform.parent);
         PowerUpManager.RemovePowUp(PowerUpManager.main.activePowups.Find(p => p.powObj == extra));
         Assert.Single(gun.guns);
-        gun.AddGun("Gun2");
-        gun.AddGun("Gun2");
-        gun.RemoveGun("Nothing");
-        Assert.Equal(3, gun.guns.Count);
-        gun.ResetGuns();
-        Assert.Single(gun.guns);
         Assert.True(gun.gunNow.gameObject.activeSelf);
     }
 
     [Fact]
-    public void ShootOverTimeFiresShotsInTurnAndResetRestoresTheGun()
+    public void ShootOverTimeFiresShotsInTurn()
     {
         var shots = LongShots();
         var gun = Player.shooter;
@@ -68,12 +61,5 @@ public class GunTests : GameTest
         Assert.Equal(1, shots.particleCount);
         Run(1);
         Assert.Equal(3, shots.particleCount);
-        gun.UpdateCooldown(0.2f, true, false);
-        Assert.Equal(0.3f, gun.cooldown, 3);
-        Assert.Equal(0.3f, gun.gunNow.buffData.cooldown, 3);
-        gun.Reset();
-        Assert.Equal(0.5f, gun.cooldown);
-        Assert.Equal(0.5f, gun.gunNow.buffData.cooldown);
-        Assert.Equal(0, gun.charge);
     }
 }

@@ -61,9 +61,11 @@ public class InputTests : GameTest
         Host.Step();
         Assert.Equal(Vector3.right, TouchManager.directionClamp);
         Assert.Equal(1, swipes);
-        Input.mousePosition = new Vector3(960, 540);
+        // Resting near the centre, inside the dead zone, holds.
+        Input.mousePosition = new Vector3(965, 540);
         Run(1.2f);
         Assert.True(holds > 0);
+        Assert.Equal(1, swipes);
         touch.OnPointerUp(new PointerEventData(EventSystem.current));
         Assert.False(TouchManager.pointerDown);
         Assert.InRange(held, 1.2f, 1.3f);

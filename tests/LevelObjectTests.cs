@@ -1,3 +1,4 @@
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -48,12 +49,17 @@ public class LevelObjectTests : GameTest
         var exp = Block(BreakableObjControl.BreakType.exp, 2);
         Player.expNow = 2;
         Touch(exp, Player);
-        Assert.Equal(2, Player.expNow);
+        Assert.Equal(0, Player.expNow);
         Assert.False(exp.gameObject.activeSelf);
 
-        var item = Block(BreakableObjControl.BreakType.item, 1);
+        // Priced in power-ups held: one is held, then two.
+        var item = Block(BreakableObjControl.BreakType.item, 2);
         Touch(item, Player);
-        Assert.Empty(PowerUpManager.main.activePowups);
+        Assert.True(item.gameObject.activeSelf);
+        PowerUpManager.AddPowUp(ScriptableObject.CreateInstance<PowerUpObj>());
+        Touch(item, Player);
+        Assert.Single(PowerUpManager.main.activePowups);
+        Assert.False(item.gameObject.activeSelf);
 
         var timed = Block(BreakableObjControl.BreakType.timed, 3);
         Touch(timed, Player);
@@ -76,6 +82,10 @@ public class LevelObjectTests : GameTest
 
         Game.coins = 3;
         var coin = Switch(SwitchObjControl.SwitchType.coin, 2);
+        var price = new GameObject("TextDisplay").AddComponent<TMP_Text>();
+        coin.gameObject.AddComponent<GenericUIDisplay>().text = new[] { price };
+        EventManager.main.LevelEnter();
+        Assert.Equal("<sprite name=DogCoin>\n2", price.text);
         Touch(coin, Player);
         Touch(coin, Player);
         Assert.True(coin.isOn);
@@ -147,7 +157,7 @@ public class LevelObjectTests : GameTest
         Run(1);
         Assert.False(flicker.active);
         EventManager.LevelExit();
-        Run(2);
+        Run(1);
         Assert.False(flicker.active);
     }
 
@@ -195,6 +205,10 @@ public class LevelObjectTests : GameTest
         Run(1.1f);
         Assert.Equal(1, Player.life.life.x);
         Assert.Equal((Vector3)Game.gameLevel.startpoint, Player.transform.position);
+        var enemy = Spawn<EnemyControl>("Enemy", new Vector2(3, 0));
+        Host.Step();
+        Touch(pit, enemy);
+        Assert.False(enemy.gameObject.activeSelf);
 
         var turret = new GameObject("Turret");
         Spawn<ShooterParticle>("Gun2").transform.parent = turret.transform;

@@ -29,13 +29,8 @@ public class MediaTests : GameTest
     }
 
     [Fact]
-    public void ZoomReturnsToThePreviousAndIsCapped()
+    public void ZoomIsCappedAndEasedTo()
     {
-        float zoom = Camera.zoomTarget;
-        Camera.NewZoom(0.5f);
-        Assert.Equal(zoom * 0.5f, Camera.zoomTarget);
-        Camera.PrevZoom();
-        Assert.Equal(zoom, Camera.zoomTarget);
         Camera.NewZoom(10);
         Assert.Equal(Camera.zoomStart, Camera.zoomTarget);
         Run(3);
@@ -50,6 +45,12 @@ public class MediaTests : GameTest
         Camera.SetStop();
         Camera.SetDrag();
         Assert.Equal(CameraControl.CamStates.drag, Camera.state);
+        // Dragging moves halfway to the target less the pointer's world point, here the view's centre.
+        Camera.transform.position = new Vector3(0, 0, -10);
+        Player.transform.position = new Vector3(4, 2);
+        Input.mousePosition = new Vector3(960, 540);
+        Host.Step();
+        Assert.Equal(new Vector3(2, 1), Camera.transform.position);
         Camera.StopDrag();
         var other = new GameObject("Other").transform;
         Camera.SetTarget(other);

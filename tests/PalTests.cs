@@ -23,6 +23,8 @@ public class PalTests : GameTest
         var sight = Make<CollisionRelay>("Sight");
         sight.relayObj = pal.gameObject;
         sight.key = "Target";
+        var feet = Make<CollisionRelay>("Feet");
+        feet.relayObj = pal.gameObject;
         Host.Step();
         Assert.Same(pal.target.transform, CameraControl.main.targetObj);
         Assert.Equal(0, pal.isGrounded);
@@ -35,6 +37,14 @@ public class PalTests : GameTest
         Input.SetButton("Jump", true);
         Host.Step();
         Assert.Equal(pal.jump, pal.rigi.velocity.y);
+        Input.SetButton("Jump", false);
+
+        // The feet relay a trigger: floor above the body is no landing, floor below is.
+        pal.rigi.velocity = Vector2.down * 5;
+        feet.SendMessage("OnTriggerEnter2D", Game.gameLevel.plats[1].GetComponent<Collider2D>());
+        Assert.Equal(-5, pal.rigi.velocity.y);
+        feet.SendMessage("OnTriggerEnter2D", Game.gameLevel.plats[0].GetComponent<Collider2D>());
+        Assert.Equal(pal.jump * 0.1f, pal.rigi.velocity.y);
 
         var enemy = Spawn<EnemyControl>("Enemy", new Vector2(4, -3));
         sight.SendMessage("OnTriggerStay2D", enemy.GetComponent<Collider2D>());

@@ -23,7 +23,7 @@ public class PickupTests : GameTest
         Assert.Equal(3, Player.life.life.x);
         Assert.False(heart.gameObject.activeSelf);
         Touch(Spawn<PickupControl>("PickUpCoins"), Player);
-        Assert.Equal(1, Game.coins);
+        Assert.Equal("<sprite name=DogCoin>\n1", Hud("CoinsTxt"));
         var exp = Make<PickUpExp>();
         exp.rigi = exp.gameObject.AddComponent<Rigidbody2D>();
         exp.type = PickupControl.pickType.exp;
@@ -55,7 +55,7 @@ public class PickupTests : GameTest
         Game.coins = 5;
         Enter(coin, Player);
         Assert.Equal(2, Game.coins);
-        Assert.True(PowerUpManager.HasPowUp(coin.powerUp ?? PowerUpManager.allPowups.Find(p => p.name == "Damage_Up")));
+        Assert.True(PowerUpManager.HasPowUp(PowerUpManager.allPowups.Find(p => p.name == "Damage_Up")));
 
         Assert.True(Priced(PickUpPowerUp.PickType.life, 2).CheckPick());
         Assert.Equal(1, Player.life.life.x);
@@ -63,10 +63,14 @@ public class PickupTests : GameTest
         Player.expNow = 4;
         Assert.False(Priced(PickUpPowerUp.PickType.exp, 5).CheckPick());
         Assert.True(Priced(PickUpPowerUp.PickType.exp, 4).CheckPick());
-        Assert.Equal(4, Player.expNow);
+        Assert.Equal(0, Player.expNow);
 
+        // Priced in power-ups held: two are held.
         PowerUpObj oldest = PowerUpManager.main.activePowups[0].powObj;
-        Assert.True(Priced(PickUpPowerUp.PickType.item, 1).CheckPick());
+        int wrong = Plays("Tap_Wrong");
+        Assert.False(Priced(PickUpPowerUp.PickType.item, 3).CheckPick());
+        Assert.Equal(wrong + 1, Plays("Tap_Wrong"));
+        Assert.True(Priced(PickUpPowerUp.PickType.item, 2).CheckPick());
         Assert.False(PowerUpManager.HasPowUp(oldest));
     }
 

@@ -46,7 +46,9 @@ public class PlayerTests : GameTest
         Assert.Equal(5, life.life.x);
         Player.motion.rigi.velocity = Vector2.zero;
         life.Push(1, Player.transform.position + Vector3.right);
-        Assert.Equal(new Vector2(-20, 300), Player.motion.rigi.velocity);
+        // A force acts for one fixed step: (-20, 300) * 0.02.
+        Assert.Equal(-0.4f, Player.motion.rigi.velocity.x, 4);
+        Assert.Equal(6, Player.motion.rigi.velocity.y, 4);
         life.Kill();
         Assert.Equal(ArcadeController.GameState.Pause, Game.gameState);
         Assert.False(life.enabled);

@@ -8,16 +8,32 @@ public class PowerUpTests : GameTest
     static PowerUpManager Manager => PowerUpManager.main;
 
     // Runs one effect of a new power-up named name; the power-up is not held.
-    static EventEffect Fire(string effect, float power = 1, string name = "Test")
+    static EventEffect Fire(string effect, float power = 1, string name = "Test", string vfx = "Gun2")
     {
         var obj = ScriptableObject.CreateInstance<PowerUpObj>();
         obj.name = name;
-        obj.vfx = "Gun2";
+        obj.vfx = vfx;
         obj.cost = 4;
         obj.effectTypes[0] = new EventEffect { effect = effect, power = power, chance = 1, chargeType = "", triggerType = "" };
         EventEffect fired = obj.NewPowerUp().effectTypes[0];
         PowerUpManager.EffectTrigger(fired);
         return fired;
+    }
+
+    // Holds a new power-up with these effects, sure to fire, on the events they name.
+    static PowerUpObj Hold(params EventEffect[] effects)
+    {
+        var obj = ScriptableObject.CreateInstance<PowerUpObj>();
+        obj.vfx = "Gun2";
+        foreach (var effect in effects)
+        {
+            effect.chance = 1;
+            effect.chargeType ??= "";
+            effect.triggerType ??= "";
+        }
+        obj.effectTypes = effects;
+        PowerUpManager.AddPowUp(obj);
+        return obj;
     }
 
     [Fact]
@@ -43,13 +59,16 @@ public class PowerUpTests : GameTest
     }
 
     [Fact]
-    public void APausedSlotIsSelectedThenSoldForHalfItsCost()
+    public void APausedSlotPopsAndSellsForHalfTheCostItemValueRaised()
     {
+        PowerUpManager.EffectTrigger(new EventEffect { effect = "ItemValue", power = 2, chance = 1, powUp = Manager.activePowups[0] });
         Game.Pause();
-        Manager.ShowInfo(Manager.displays[0].transform);
-        Assert.Equal("<sprite name=DogCoin> 2", Manager.extraDisplay.GetText("SellTxt"));
+        Transform slot = Manager.displays[0].transform;
+        Manager.ShowInfo(slot);
+        Assert.True(slot.localScale.x > 1);
+        Assert.Equal("<sprite name=DogCoin> 3", Manager.extraDisplay.GetText("SellTxt"));
         Manager.Sell();
-        Assert.Equal(1.5f, Game.coins);
+        Assert.Equal(3, Game.coins);
         Assert.Empty(Manager.activePowups);
     }
 
@@ -61,7 +80,7 @@ public class PowerUpTests : GameTest
     }
 
     [Fact]
-    public void ATriggeredPowerUpFiresOnItsEventAndConsumeSpendsUses()
+    public void EventsFirePowerUpsThatConsumeOrDepleteTheirUsesAndAreRemovedOnce()
     {
         PowerUpManager.AddPowUp(Power("Gun_Charge"));
         Player.shooter.enabled = false;
@@ -69,16 +88,28 @@ public class PowerUpTests : GameTest
         EventManager.Trigger("on_PlayerJump");
         Assert.Equal(Player.shooter.cooldown, Player.shooter.charge);
 
-        var consumed = new EventEffect { effect = "CoinMult", power = 2, chance = 1, use = EventEffect.Usage.Consume, timeUse = 2 };
-        var obj = ScriptableObject.CreateInstance<PowerUpObj>();
-        obj.effectTypes[0] = consumed;
-        obj.effectTypes[0].triggerType = "Pay";
-        PowerUpManager.AddPowUp(obj);
         Game.coins = 1;
+        var consumed = Hold(new EventEffect { effect = "CoinMult", power = 2, use = EventEffect.Usage.Consume, timeUse = 2, triggerType = "Pay" });
         EventManager.Trigger("on_Pay");
         EventManager.Trigger("on_Pay");
         Assert.Equal(4, Game.coins);
-        Assert.False(PowerUpManager.HasPowUp(obj));
+        Assert.False(PowerUpManager.HasPowUp(consumed));
+
+        var depleted = Hold(new EventEffect { effect = "CoinMult", power = 2, use = EventEffect.Usage.Deplete, timeUse = 2, chargeType = "Tick" });
+        EventManager.Trigger("on_Tick");
+        Assert.Equal(4, Game.coins);
+        EventManager.Trigger("on_Tick");
+        Assert.Equal(8, Game.coins);
+        Assert.False(PowerUpManager.HasPowUp(depleted));
+
+        // A used-up power-up gives back the one gun it added.
+        Player.shooter.AddGun("Gun2");
+        var used = Hold(new EventEffect { effect = "ChanceBreak", triggerType = "Break" },
+            new EventEffect { effect = "AddGun", use = EventEffect.Usage.Sub }, new EventEffect { effect = "RemoveGun", use = EventEffect.Usage.UnSub });
+        Assert.Equal(3, Player.shooter.guns.Count);
+        EventManager.Trigger("on_Break");
+        Assert.False(PowerUpManager.HasPowUp(used));
+        Assert.Equal(2, Player.shooter.guns.Count);
     }
 
     [Fact]
@@ -94,8 +125,13 @@ public class PowerUpTests : GameTest
         Fire("PlayerSetHealth", 5);
         Assert.Equal(5, life.life.z);
         life.life.x = 1;
-        Fire("FullHealth", 3);
+        EventEffect full = Fire("FullHealth", 3);
         Assert.Equal(4, life.life.x);
+        // Above 1 life it neither heals nor spends a use.
+        full.use = EventEffect.Usage.Consume;
+        PowerUpManager.EffectTrigger(full);
+        Assert.Equal(4, life.life.x);
+        Assert.Equal(1, full.useNow);
         Fire("MaxHealthUp", 1);
         Assert.Equal(new Vector3(5, 3, 6), life.life);
         Run(1.1f);
@@ -142,10 +178,8 @@ public class PowerUpTests : GameTest
         Fire("BulletOrbit", 1);
         Assert.Equal(new[] { 12f, 3, 3, 2 }, new[] { gun.gunNow.buffData.speed, gun.gunNow.buffData.lifeTime, gun.gunNow.buffData.maxCount, gun.gunNow.buffData.orbit });
         gun.charge = 0;
-        Fire("GunCharge");
-        Assert.Equal(gun.cooldown, gun.charge);
         Fire("ShootOverTime", 2);
-        Assert.Equal(gun.cooldown - gun.cooldown * 2, gun.charge, 3);
+        Assert.Equal(-0.5f, gun.charge, 3);
         Fire("AddGun");
         Fire("AddGun");
         Assert.Equal(3, gun.guns.Count);
@@ -176,32 +210,32 @@ public class PowerUpTests : GameTest
         Fire("ExpUp", 0.5f);
         Game.SetExp(1);
         Assert.Equal(22, Player.expNow);
-        Assert.Equal(8, Fire("ItemValue", 2).powUp.cost);
         PowerUpManager.RemovePowUp(0);
         Fire("RandomPowerUp");
         Assert.Single(Manager.activePowups);
-        EventEffect chance = Fire("ChanceBreak");
-        Assert.Equal(0, chance.useNow);
-        Fire("PlayerParticle");
-        Fire("DropHearts", 1);
-        Run(1.5f);
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<PickUpLife>(), p => p.name == "PickUpHeart");
+        Fire("PlayerParticle", vfx: "Hearts");
+        var hearts = GameObject.Find("Hearts").GetComponent<ParticleSystem>();
+        Assert.True(hearts.isPlaying);
+        Assert.Equal(Player.transform.position.x, hearts.transform.position.x);
     }
 
     [Fact]
-    public void TriggerAndResetEffectsAndTheLeechComponent()
+    public void ResetTriggerAndJumpEffectsAndTheLeechComponent()
     {
         PowerUpManager.AddPowUp(Power("Gun_Charge"));
         PowerUpManager.AddPowUp(Power("Gun_Charge"));
-        Player.shooter.charge = 0;
+        var next = Manager.activePowups[1];
+        next.effectTypes[0].effect = "Reset";
+        PowerUpManager.EffectTrigger(next.effectTypes[0]);
+        Assert.Equal(1, next.effectTypes[0].power);
+        // Trigger fires the next slot, whose PlayerJump at chance 1 jumps.
         var first = Manager.activePowups[0];
         first.effectTypes[0].effect = "Trigger";
+        next.effectTypes[0].effect = "PlayerJump";
+        Player.motion.rigi.velocity = Vector2.zero;
+        Player.motion.jumptime = 0;
         PowerUpManager.EffectTrigger(first.effectTypes[0]);
-        Assert.Equal(Player.shooter.cooldown, Player.shooter.charge);
-        var charged = Manager.activePowups[1];
-        charged.effectTypes[0].effect = "Reset";
-        PowerUpManager.EffectTrigger(charged.effectTypes[0]);
-        Assert.Equal(1, charged.effectTypes[0].power);
+        Assert.Equal(Player.motion.jump, Player.motion.rigi.velocity.y);
 
         Fire("ComponentPlayer", 1, "LifeLeech");
         var enemy = Spawn<EnemyControl>("Enemy", new Vector2(3, 0));

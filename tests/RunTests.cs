@@ -109,13 +109,24 @@ public class RunTests : GameTest
         Touch(SpawnManager.main.RespawnObj("ExitGate", Game.gameLevel.enemies).transform, Player);
         Host.Step(4);
         Assert.NotEqual(camera, CameraControl.main.transform.position);
-        Assert.True(TransitionManager.main.wiping || Count<EnemyControl>() > 0);
+        Assert.Equal(1, Plays("Fart"));
+        Run(0.1f);
+        Assert.False(enemy.gameObject.activeSelf);
         Run(5);
         Assert.Equal("HUB", Game.gameLevel.name);
         Assert.Equal(1, Game.wave);
         Assert.Equal(0, Count<EnemyControl>());
         Assert.False(TransitionManager.main.wiping);
         Assert.Equal(ArcadeController.GameState.Play, Game.gameState);
+
+        // Entered again, the level starts with no gate and raises it at its last wave.
+        Game.GameWin();
+        Run(5);
+        Assert.Equal("Intro_Farm", Game.gameLevel.name);
+        Assert.Null(GameObject.Find("ExitGate"));
+        Run(17);
+        Assert.EndsWith("Gate Open!", Hud("AlertTxt"));
+        Assert.NotNull(GameObject.Find("ExitGate"));
     }
 
     [Fact]

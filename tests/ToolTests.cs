@@ -28,6 +28,12 @@ public class ToolTests : GameTest
     [Fact]
     public void ShapesScaleTheirSplinesAndPlatformsFollowTheirTopEdge()
     {
+        var empty = Make<ShapeController>("Empty");
+        empty.shapes = new SpriteShapeController[0];
+        empty.updateSpline = true;
+        empty.LoadShapes();
+        Assert.Equal(0, empty.ogSpline.GetPointCount());
+
         var plat = (BasePlataform)Shaped(Make<BasePlataform>("Plat"));
         plat.sizeX = 2;
         plat.sizeY = 1;
@@ -73,12 +79,14 @@ public class ToolTests : GameTest
             Assert.Equal((int)plat.sizeX, decos.Length);
             foreach (var deco in decos)
             {
-                Assert.Equal(plat.EdgePoint(1).y + plat.EdgeSize(), deco.transform.localPosition.y);
+                // On the top edge: the template's corner at 0.5, scaled by grid 1 plus sizeY.
+                Assert.Equal(0.5f * (1 + plat.sizeY), deco.transform.localPosition.y);
                 Assert.InRange(deco.transform.localPosition.x, plat.EdgePoint(0).x, plat.EdgePoint(1).x);
             }
         }
 
         var theme = Game.gameLevel.data.theme;
+        theme.decoSprites = new[] { new Sprite() };
         generator.theme = theme;
         generator.SendMessage("SetTheme");
         Assert.Equal(theme.gradientBg.Evaluate(0), generator.spriteBG.color);

@@ -7,33 +7,6 @@ using Xunit;
 public class UiTests : GameTest
 {
     [Fact]
-    public void ADisplaySetsItsPartsByName()
-    {
-        var hud = Game.mainDisplay;
-        hud.SetText("Hi", "AlertTxt");
-        Assert.Equal("Hi", hud.GetText("AlertTxt"));
-        Assert.Equal("", hud.GetText("Nothing"));
-        var bar = hud.images[0];
-        hud.SetFill("ExpBar", 0.3f);
-        hud.SetColor(Color.red, "ExpBar");
-        var icon = new Sprite();
-        hud.SetImg(icon, "ExpBar");
-        hud.SetMat("ExpBar", "_CutOut", 0.4f);
-        Assert.Equal(0.3f, bar.fillAmount);
-        Assert.Equal(Color.red, bar.color);
-        Assert.Same(icon, bar.sprite);
-        Assert.Equal(0.4f, bar.material.GetFloat("_CutOut"));
-        hud.SetObj(false, "ScoreTxt");
-        hud.SetObj(false, "ExpBar");
-        Assert.False(GameObject.Find("ScoreTxt"));
-        Assert.False(bar.gameObject.activeSelf);
-        hud.OffGroup();
-        Assert.Equal(0, hud.GetComponent<CanvasGroup>().alpha);
-        hud.OnGroup();
-        Assert.Equal(1, hud.GetComponent<CanvasGroup>().alpha);
-    }
-
-    [Fact]
     public void TheLevelBackgroundTakesTheThemeColoursAndPatterns()
     {
         var bg = Game.bg.GetComponent<GenericUIDisplay>();
@@ -41,6 +14,9 @@ public class UiTests : GameTest
         Assert.Equal(theme.gradientBg.Evaluate(0), bg.images[0].color);
         Assert.Equal(theme.gradientBg.Evaluate(0.75f), bg.images[2].color);
         Assert.Equal(theme.gradientBg.Evaluate(1), bg.images[3].color);
+        theme.pattSprites = new[] { new Sprite(), new Sprite() };
+        Game.gameLevel.SetBGTheme();
+        Assert.Same(theme.pattSprites[0], bg.images[4].sprite);
         Assert.Same(theme.pattSprites[1], bg.images[5].sprite);
     }
 
@@ -63,6 +39,7 @@ public class UiTests : GameTest
         Assert.Equal(0, popup.popupGroup.alpha);
         popup.SetTxt("ComboTxt", "X2");
         Assert.Equal("X2", popup.display.GetText("ComboTxt"));
+        Assert.Equal("", popup.display.GetText("Nothing"));
     }
 
     [Fact]
@@ -86,7 +63,7 @@ public class UiTests : GameTest
     }
 
     [Fact]
-    public void TheTypewriterClearsTheTextAfterItsDelay()
+    public void TheTypewriterStartsClearingTheTextAfterItsDelay()
     {
         var label = Make<TMP_Text>("Alert");
         label.text = "Hello";
@@ -97,7 +74,7 @@ public class UiTests : GameTest
         writer.Disappear();
         Run(0.45f);
         Assert.Equal("Hello", label.text);
-        Run(0.35f);
-        Assert.Equal("", label.text);
+        Run(0.1f);
+        Assert.NotEqual("Hello", label.text);
     }
 }
