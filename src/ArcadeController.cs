@@ -421,13 +421,13 @@ public class ArcadeController : MonoBehaviour
 
     public void SpawnRandom() { SpawnRandom(1); }
     /// <summary>
-    /// Only one random routine runs at a time. 1 / wave is integer division, so the interval is 1
-    /// on wave 1 and 0 after that. It picks from wave 0's list, limited by the wave number.
+    /// Only one random routine runs at a time. The interval is 1 / wave seconds: 1 on wave 1, 0.5
+    /// on wave 2. It picks from wave 0's list, limited by the wave number.
     /// </summary>
     public void SpawnRandom(int ammount)
     {
         if (spawnRoutine != null) return;
-        spawnRoutine = SpawnOverTime(levelWaves[0].spawns, ammount, 1 / wave, true, true, true, true);
+        spawnRoutine = SpawnOverTime(levelWaves[0].spawns, ammount, 1f / wave, true, true, true, true);
         StartCoroutine(spawnRoutine);
     }
 

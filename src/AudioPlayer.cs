@@ -107,7 +107,8 @@ public class AudioPlayer : MonoBehaviour
             players[sLoop].Play();
         }
         float t = 0;
-        while (t <= 1)
+        // A time of 0 sets the volume at once.
+        while (t <= 1 && time > 0)
         {
             t = t > 1 ? 1 : t;
             players[sLoop].volume = Mathf.Lerp(players[sLoop].volume, volume, t);

@@ -146,9 +146,10 @@ public class BreakableObjControl : MonoBehaviour , ISpawnable
                 else AudioPlayer.main.Play("Tap_Wrong");
                 break;
             case BreakType.item:
-                if(PowerUpManager.main.activePowups.Count >= hitsNow )
+                if(PowerUpManager.main.activePowups.Count >= Mathf.Max(hitsNow, 1) )
                 {   
-                    // The price is the number of power-ups held; one of them, at random, is paid.
+                    // The price is the number of power-ups held, at least one; one of them, at
+                    // random, is paid.
                     PowerUpManager.RemovePowUp(PowerUpManager.main.activePowups[Random.Range(0, PowerUpManager.main.activePowups.Count)]);
                     hitsNow = 0;
                     Break();
@@ -174,5 +175,6 @@ public class BreakableObjControl : MonoBehaviour , ISpawnable
     {
         // Leaving the screen refills the block, so damage does not carry over off camera.
         hitsNow = hits;
+        Display();
     }
 }

@@ -60,9 +60,9 @@ public class CameraControl : MonoBehaviour{
     void Update() {
         switch (state) {
             case CamStates.drag:
-                // Drag moves halfway toward the clamped point each frame; targetObj must be set
-                // here, since TargetPos's null fallback is not used.
-                transform.position = Vector2.Lerp(transform.position, ClampPoint(targetObj.position - Camera.main.ScreenToWorldPoint(Input.mousePosition)), 0.5f);
+                // Drag moves halfway toward the clamped point each frame; with no target,
+                // TargetPos falls back to the camera's own position.
+                transform.position = Vector2.Lerp(transform.position, ClampPoint(TargetPos - Camera.main.ScreenToWorldPoint(Input.mousePosition)), 0.5f);
                 break;
             case CamStates.follow:
                 // Both ends are clamped so the camera cannot drift outside the bounds while

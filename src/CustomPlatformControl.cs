@@ -61,7 +61,8 @@ public class CustomPlatformControl : MonoBehaviour
     public void Reset()
     {
         CancelInvoke();
-        GetComponent<Animator>()?.SetBool("", false);
+        active = false;
+        GetComponent<Animator>()?.SetBool("isOn", active);
         gameObject.SetActive(true);
     }
 

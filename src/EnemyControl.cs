@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-[RequireComponent(typeof(Rigidbody))]
+[RequireComponent(typeof(Rigidbody2D))]
 [RequireComponent(typeof(LifeControl))]
 public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
     /// <summary>
@@ -39,7 +39,7 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
         attackNow = (attacks.Length == 0) ? attackNow : attacks[0];
         // With more than one wave the first target is the player's position; otherwise it is
         // targetPos.
-        Retarget(ArcadeController.manager.levelWaves.Length > 1 ? ArcadeController.manager.player.transform.position : (Vector3)targetPos);
+        targetPos = Retarget(ArcadeController.manager.levelWaves.Length > 1 ? ArcadeController.manager.player.transform.position : (Vector3)targetPos);
 
         health = GetComponent<LifeControl>();
         health.life.Set(maxlife, maxlife, maxlife);
@@ -74,7 +74,7 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
 
                     rigi.velocity += (targetPos - rigi.position).normalized * Vector2.right * speed;
                     rigi.velocity = Vector2.ClampMagnitude(rigi.velocity.normalized * attackNow.targetDis, Vector2.Distance(targetPos, rigi.position) <= attackNow.targetDis ? attackNow.targetDis : speed);
-                } else Retarget(targetPos);
+                } else targetPos = Retarget(targetPos);
                 break;
             case AttackType.Motion.hover:
                 rigi.AddForce((targetPos - rigi.position).normalized * speed);
@@ -117,7 +117,7 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
                     break;
             }
             targetPos = Retarget(targetPos);
-            anim?.SetTrigger(waitNow <= 0 ? attackNow.move.ToString() : "");
+            anim?.SetTrigger(waitNow > 0 ? attackNow.move.ToString() : "");
             ReAttack();
 
         }
@@ -141,13 +141,12 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
     }
     private void ReStat() { ReStat(danger); }
     private void ReStat(int value) {
-        // Wait is divided by the shared danger, not by value; e.g. base wait 2 with danger 4 gives
-        // 0.5.
-        wait = stats[0] / (value > 0 ? danger : 1);
+        // Wait is divided by the danger value; e.g. base wait 2 with danger 4 gives 0.5.
+        wait = stats[0] / (value > 0 ? value : 1);
         // Each danger point adds 0.25 speed, 0.5 damage and 1 max life over the base stats.
-        speed = stats[1] + danger * .25f;
-        damage = stats[2] + danger * .5f;
-        maxlife = stats[3] + danger;
+        speed = stats[1] + value * .25f;
+        damage = stats[2] + value * .5f;
+        maxlife = stats[3] + value;
         health.life.Set(maxlife, maxlife, maxlife);
     }
     public void Despawn() { SpawnManager.Despawn(gameObject); }
@@ -182,7 +181,6 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
         foreach (var item in hit) {
             targetDam = (item.CompareTag(targetTag) || tag == "") ? item.gameObject.GetComponent<IDamage>() : null;
             if (targetDam != null) { targetDam.Hurt(damage, rigi.position, this.gameObject); return; }
-            else break;
         }
     }
     public void Die() {
@@ -214,9 +212,8 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
         anim?.SetBool("Aggro", attackNow.type == AttackType.Type.touch);
     }
     Vector2 Retarget(Vector3 direction) {
-        // With no target, the direction is transform.position minus the given vector, not the
-        // vector itself.
-        direction = (target != null) ? target.position : transform.position - direction;
+        // With no target, the given point is the base.
+        direction = (target != null) ? target.position : direction;
         switch (attackNow.move) {
             case AttackType.Motion.fly:
                 return (target == null) ? (Vector2)(direction + UnityEngine.Random.onUnitSphere * attackNow.targetDis) : direction;

@@ -131,7 +131,7 @@ public class HazardControl : MonoBehaviour
     {
         // The gizmo turns red when the last angle checked fell inside the cutoff.
         Gizmos.color = newAngle < angleCutoff ? Color.red : Color.black;
-        Gizmos.DrawCube(targetCheck != null ? targetCheck.transform.position : (Vector2)transform.position+dir , Vector2.one * .5f);
+        Gizmos.DrawCube(targetCheck != null ? targetCheck.transform.position : (Vector3)dir , Vector2.one * .5f);
     }
 
 }

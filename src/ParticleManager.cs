@@ -90,9 +90,8 @@ public class ParticleManager : MonoBehaviour
             }
         }
 
-        // With an unknown name newP still holds the previous spawn, or is null on first use, which
-        // throws here.
-        return newP.GetComponent<ParticleSystem>();
+        // An unknown name spawns nothing and gives null.
+        return particles.ContainsKey(pName) ? newP.GetComponent<ParticleSystem>() : null;
     }
 
     public void RemoveSpawn(ParticleSystem vfx)

@@ -19,6 +19,7 @@ public class ParticleToTarget : MonoBehaviour
         system = (system == null) ? GetComponent<ParticleSystem>() : system;
         // The component disables itself when no particle system is found.
         enabled = (system != null);
+        if (!enabled) { return; }
         var emission = system.emission;
     }
 
@@ -31,7 +32,7 @@ public class ParticleToTarget : MonoBehaviour
         for (int i = 0; i < count; i++) {
             particle = particles[i];
             v1 = system.transform.TransformPoint(particle.position);
-            v2 = (target!=null)? target.transform.position:particle.position;
+            v2 = (target!=null)? target.transform.position:v1;
             // Remaining distance scaled by the fraction of life left; e.g. half life left puts the
             // particle halfway to the target.
             tarPosi = (v2 - v1) * (particle.remainingLifetime / particle.startLifetime);

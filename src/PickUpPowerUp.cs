@@ -102,9 +102,9 @@ public class PickUpPowerUp : PickupControl
                 }
                 break;
             case PickType.item:
-                // Compares the power-ups held to the price, then gives up the oldest active power-up
-                // as payment.
-                if (PowerUpManager.main.activePowups.Count >= pickValue)
+                // Compares the power-ups held to the price, at least one, then gives up the oldest
+                // active power-up as payment.
+                if (PowerUpManager.main.activePowups.Count >= Mathf.Max(pickValue, 1))
                 {
                     PowerUpManager.RemovePowUp(PowerUpManager.main.activePowups[0]);
                     Picked();

@@ -40,14 +40,15 @@ public class PlayerMotionControl : MonoBehaviour
 
     private void Start()
     {
-        // Snapshots the inspector values before speedUp is fixed, so ReStat can restore them after
+        speedUp = speedUp <= 0 ? 1 : speedUp;
+        // Snapshots the inspector values once speedUp is fixed, so ReStat can restore them after
         // upgrades.
         stats = new float[] { speedUp, jump, gravity };
         floorLayer = (1 << LayerMask.NameToLayer("Floor"));
         rigi = rigi == null ? GetComponent<Rigidbody2D>() : rigi;
-        speedUp = speedUp <= 0 ? 1 : speedUp;
         // Called by hand because OnEnable may run before EventManager.main exists and skip the
-        // subscription.
+        // subscription; OnDisable first drops the one OnEnable made if main was there.
+        OnDisable();
         OnEnable();
 
     }
@@ -73,9 +74,8 @@ public class PlayerMotionControl : MonoBehaviour
 
         anim.SetFloat("RunBlend",  isGrounded? rigi.velocity.magnitude/speedUp : 0);
         anim.SetFloat("Fall", rigi.velocity.y);
-        // Air time counts with fixedDeltaTime inside Update, so it grows per frame, not in
-        // seconds.
-        jumptime = FloorCheck() ? 0 : jumptime + Time.fixedDeltaTime;
+        // Air time counts in seconds.
+        jumptime = FloorCheck() ? 0 : jumptime + Time.deltaTime;
 
     }
 
@@ -178,8 +178,8 @@ public class PlayerMotionControl : MonoBehaviour
         if (collision.gameObject.CompareTag("Floor")) {
             Invoke("Grounded", coyoTime);
         }
-        // floorLayer is a bit mask, compared here with a layer index.
-        isGrounded = collision.gameObject.layer ==  floorLayer;
+        // floorLayer is a bit mask, so the layer index is turned into one.
+        isGrounded = (1 << collision.gameObject.layer) ==  floorLayer;
     }
     Vector2 SlopeVelocity() {
 

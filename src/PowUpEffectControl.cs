@@ -35,6 +35,7 @@ public class PowUpEffectControl : MonoBehaviour
     void Remove()
     {
         EventManager.Unsubscribe("on_UnSubscribe", CheckRemove);
+        EventManager.onRestart -= Remove;
         // Destroys only this component, not the GameObject, after a one second delay.
         Destroy(this, 1f);
     }

@@ -77,9 +77,9 @@ public class PowerUpManager : MonoBehaviour
     public static bool AddPowUpStat(float max)
     {
         // The pick range shrinks by max, so a higher combo removes the last entries of statPowups.
-        // Example: 6 stats with max 2 picks from indices 0 to 3. If max reaches the count, the
-        // range collapses to index 0.
-        return AddPowUp(main.statPowups[Mathf.FloorToInt(UnityEngine.Random.Range(0, main.statPowups.Count - max))]);
+        // Example: 6 stats with max 2 picks from indices 0 to 3. If max reaches or passes the
+        // count, the range collapses to index 0.
+        return AddPowUp(main.statPowups[Mathf.FloorToInt(UnityEngine.Random.Range(0, Mathf.Max(main.statPowups.Count - max, 0)))]);
     }
     public static bool AddPowUp(PowerUpObj powerUp)
     {
@@ -263,10 +263,10 @@ public class PowerUpManager : MonoBehaviour
             yield break;
 
         // The icon starts at five times its size and eases back toward 1 by 10 percent every 0.03
-        // seconds. The loop ends only when the magnitudes match exactly.
+        // seconds. The loop ends once the magnitudes match within float precision.
         obj.transform.localScale = Vector3.one * 5;
 
-        while(obj.transform.localScale.magnitude != Vector3.one.magnitude)
+        while(!Mathf.Approximately(obj.transform.localScale.magnitude, Vector3.one.magnitude))
         {               
             obj.transform.localScale = Vector3.Lerp(
                 obj.transform.localScale, 

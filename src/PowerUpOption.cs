@@ -80,9 +80,8 @@ public class PowerUpOption : PopupClass {
         //Misc
         SetTxt("OptionInfoTxt", "Wha'chu gonna pick Boss?");
         SetTxt("ComboTxt", "X" + ArcadeController.manager.combo.ToString("F1"));
-        // The shown price truncates differently from the charge: 7 coins displays -4 (rounded)
-        // while 3 is taken.
-        SetTxt("RerollTxt", $"<sprite name=DogCoin>{(ArcadeController.manager.coins * -0.5f).ToString("F0")}\nReroll");
+        // The shown price is the charge: half the coins, rounded toward zero, so 7 coins shows -3.
+        SetTxt("RerollTxt", $"<sprite name=DogCoin>{-(int)(ArcadeController.manager.coins * 0.5f)}\nReroll");
     }
 
     void TypeToDisplay(int id, OptionType type, string name) {

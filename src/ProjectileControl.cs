@@ -81,7 +81,7 @@ public class ProjectileControl : MonoBehaviour, IDamage
         return true;
     }
 
-    public bool Shoot(GameObject newSource, Vector3 sourcePos, GameObject newTarget, Vector3 targetPos)
+    public bool Shoot(GameObject newSource, Vector3 sourcePos, GameObject newTarget, Vector3 newTargetPos)
     {
         if (!Shootable())
         {
@@ -97,7 +97,7 @@ public class ProjectileControl : MonoBehaviour, IDamage
 
         // A live source or target overrides the given positions.
         startPos = source == null ? sourcePos : source.transform.position;
-        targetPos = newTarget == null ? targetPos : newTarget.transform.position;
+        targetPos = newTarget == null ? newTargetPos : newTarget.transform.position;
 
         lifeTime = maxLifeTime;
 
@@ -189,6 +189,7 @@ public class ProjectileControl : MonoBehaviour, IDamage
         if (Shootable()) { return; }
 
         StopAllCoroutines();
+        CancelInvoke("ReturnParent");
         ParticleManager.main.Play(particleName, transform.position, align ? -rigi.velocity : Vector2.zero);
         AudioPlayer.main.Play(sfxName);
 
@@ -204,8 +205,9 @@ public class ProjectileControl : MonoBehaviour, IDamage
 
         rigi.velocity = Vector2.zero;
         gameObject.transform.rotation = Quaternion.identity;
-        // Goes back under the source, which Shoot had swapped for the source's parent.
-        transform.parent = source != null ? source.transform : transform.parent;
+        // Goes back under the source, which Shoot had swapped for the source's parent; a
+        // projectile that is its own source stays where it is.
+        transform.parent = source != null && source != gameObject ? source.transform : transform.parent;
     }
 
     private void ResetPosition(Vector3 direction)
@@ -215,7 +217,9 @@ public class ProjectileControl : MonoBehaviour, IDamage
 
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        // Matching by name also ignores other objects that share the source's name.
+        // A shot with no source is its own, as in Start. Matching by name also ignores other
+        // objects that share the source's name.
+        source = source == null ? gameObject : source;
         if (collision.gameObject.name == source.name) { return; };
 
         newDamage = collision.gameObject.GetComponent<IDamage>();

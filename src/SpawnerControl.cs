@@ -36,9 +36,8 @@ public class SpawnerControl : MonoBehaviour{
             AudioPlayer.main.Play("Bop");
 
             if(random){
-                // Here the point is not offset by the spawner position, and Random.Range excludes
-                // spawnId, so spawnId 0 always picks index 0.
-                SpawnManager.main.RespawnObj(spawns[Random.Range(0, spawnId)],null, spawnPoints[posId]);
+                // Random.Range excludes spawnId, so spawnId 0 always picks index 0.
+                SpawnManager.main.RespawnObj(spawns[Random.Range(0, spawnId)],null,(Vector2)transform.position + spawnPoints[posId]);
             }else{
                 SpawnManager.main.RespawnObj(spawns[spawnId],null,(Vector2)transform.position + spawnPoints[posId]);
             }

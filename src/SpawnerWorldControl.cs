@@ -38,7 +38,7 @@ public class SpawnerWorldControl : SpawnerControl{
             AudioPlayer.main.Play("Bop");
 
             if(random){
-                SpawnManager.main.RespawnObj(spawns[Random.Range(0, spawnId)],null, spawnPoints[posId]);
+                SpawnManager.main.RespawnObj(spawns[Random.Range(0, spawnId)],null,(Vector2)transform.position + spawnPoints[posId]);
             }else{
                 SpawnManager.main.RespawnObj(spawns[spawnId],null,(Vector2)transform.position + spawnPoints[posId]);
             }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Base for named popups; each registers in pops by GameObject name on Start, so popups sharing a
-/// name leave only the first registered.
+/// name leave only the first registered while it lasts; a destroyed one is replaced.
 /// </summary>
 public class PopupClass : MonoBehaviour {
 
@@ -30,7 +30,7 @@ public class PopupClass : MonoBehaviour {
     }
 
     void AddToManager() {
-        if (!pops.ContainsKey(name)) pops.Add(name, this);
+        if (!pops.ContainsKey(name) || pops[name] == null) pops[name] = this;
         // A popup with an Animator stays active even when startOn is false, so its animator can
         // still run; HardOff in Start then deactivates it.
         gameObject.SetActive(startOn || anim != null);

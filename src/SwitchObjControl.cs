@@ -103,11 +103,11 @@ public class SwitchObjControl : MonoBehaviour
 
             case (SwitchType.timed):
 
-                // Re-entering while running restarts the count, and the earlier InvokeRepeating is
-                // not cancelled.
+                // Re-entering while running restarts the count and the ticking.
                 if (rigi.IsTouchingLayers(objMask)) {
                     TurnOn();
                     count = 0;
+                    CancelInvoke("Ticking");
                     InvokeRepeating("Ticking", 0, 1);
                 }
                 break;
@@ -138,11 +138,10 @@ public class SwitchObjControl : MonoBehaviour
 
             case SwitchType.life:
                 LifeControl lifeCheck = obj.GetComponent<LifeControl>();
-                // Uses the toucher's LifeControl for the check, but always charges the player's
-                // life through Hurt.
+                // The toucher's life is checked and charged through Hurt.
                 if (lifeCheck != null && lifeCheck.life.x >= valueNow && !isOn)
                 {
-                    ArcadeController.manager.playerLife.Hurt(valueNow, transform.position, gameObject);
+                    lifeCheck.Hurt(valueNow, transform.position, gameObject);
                     TurnOn();
                 }
                 else
@@ -155,7 +154,7 @@ public class SwitchObjControl : MonoBehaviour
                 LifeControl maxLifeCheck = obj.GetComponent<LifeControl>();
                 if (maxLifeCheck != null && maxLifeCheck.life.z >= valueNow && !isOn)
                 {
-                    ArcadeController.manager.playerLife.life.z -= valueNow;
+                    maxLifeCheck.life.z -= valueNow;
                     TurnOn();
                 }
                 else
@@ -180,8 +179,8 @@ public class SwitchObjControl : MonoBehaviour
 
             case SwitchType.item:
                 // valueNow is the minimum number of active power-ups, but only the first one is
-                // removed.
-                if (PowerUpManager.main.activePowups.Count >= valueNow && !isOn)
+                // removed, so at least one must be held.
+                if (PowerUpManager.main.activePowups.Count >= Mathf.Max(valueNow, 1) && !isOn)
                 {
                     PowerUpManager.RemovePowUp(PowerUpManager.main.activePowups[0]);
                     TurnOn();

@@ -76,7 +76,8 @@ public class TransitionManager : MonoBehaviour
 
     public void Wipe()
     {
-        // Starting again while a wipe runs lets two coroutines write the same material.
+        // Starting again while a wipe runs stops the old one, so one coroutine writes the material.
+        StopAllCoroutines();
         StartCoroutine(WipeIn());
     }
 
@@ -112,8 +113,7 @@ public class TransitionManager : MonoBehaviour
         wipeImage.material.SetInt("_Flip", 1);
         wipeImage.material.SetFloat("_AlphaCut", 0);
 
-        // Disabling the Image ends either loop early; WipeClose is then skipped and wiping stays
-        // true.
+        // Disabling the Image ends either loop early; WipeClose still runs.
         while(wipeImage.enabled)
         {
             wipevalue = Mathf.Clamp(wipevalue+speed, 0, 1);
@@ -122,11 +122,11 @@ public class TransitionManager : MonoBehaviour
 
             if(wipevalue >= 1)
             {
-                    WipeClose();
                 break;
             }
             yield return new WaitForFixedUpdate();
         }
+        WipeClose();
     }
 
     public void WipeWait()

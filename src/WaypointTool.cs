@@ -26,9 +26,13 @@ public class WaypointTool : MonoBehaviour
 
     void Start()
     {
+        if (traveler == null)
+        {
+            return;
+        }
         // With fewer than two waypoints the traveler stays at its current position.
-        prevPos = waypoints.Length < 1 ? traveler.transform.position : (Vector3)waypoints[0];
-        nextPos = waypoints.Length < 2 ? traveler.transform.position : (Vector3)waypoints[1];
+        prevPos = waypoints.Length < 1 ? traveler.transform.localPosition : (Vector3)waypoints[0];
+        nextPos = waypoints.Length < 2 ? traveler.transform.localPosition : (Vector3)waypoints[1];
         traveler.transform.localPosition = prevPos;
 
     }
@@ -82,7 +86,7 @@ public class WaypointTool : MonoBehaviour
         {
             for (int p = 0; p < getArray.Length; p++)
             {
-                getArray[p] = p < waypoints.Length ? waypoints[p] : (Vector2)traveler.transform.position;
+                getArray[p] = p < waypoints.Length ? waypoints[p] : (Vector2)traveler.transform.localPosition;
             }
         }
 

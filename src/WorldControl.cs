@@ -28,7 +28,7 @@ public class WorldControl : MonoBehaviour, ISpawnable
         CameraControl.main?.SetBoundsToBg(spriteBG);
         CameraControl.main?.SetOrthoSize();
         CameraControl.main?.SetTarget(ArcadeController.manager.player.transform);
-        GetComponent<ParallaxControl>()?.SetTarget(CameraControl.main.transform);
+        GetComponent<ParallaxControl>()?.SetTarget(CameraControl.main?.transform);
         FindObjectOfType<LevelBGControl>()?.SetBg(data.theme.gradientBg, data.theme.pattSprites);
 
         plats.Clear();

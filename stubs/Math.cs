@@ -182,6 +182,10 @@ namespace UnityEngine
         public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
         public static float Abs(float f) => Math.Abs(f);
         public static float Min(float a, float b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        // Equal within a millionth of the larger size.
+        public static bool Approximately(float a, float b) => Math.Abs(a - b) <= 1e-6f * Math.Max(Math.Abs(a), Math.Abs(b));
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Acos(float f) => (float)Math.Acos(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);

@@ -22,8 +22,6 @@ namespace UnityEngine
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers) => gameObject.GetComponents<Collider2D>().Any(c => c.IsTouchingLayers(layerMask));
     }
 
-    public class Rigidbody : Component { }
-
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;

@@ -47,8 +47,27 @@ public class EnemyTests : GameTest
         var enemy = Enemy((Vector2)Player.transform.position + Vector2.right);
         enemy.attackNow = new AttackType { type = AttackType.Type.stomp };
         enemy.rigi.gravityScale = enemy.gravity * 4;
+        // Scenery that the overlap lists before the player does not stop the stomp.
+        var crate = Make<BoxCollider2D>("Crate");
+        crate.transform.SetParent(EventManager.main.transform);
+        crate.transform.position = enemy.transform.position;
         Touch(enemy, Game.gameLevel.plats[0]);
         Assert.Equal(2, Player.life.life.x);
+    }
+
+    [Fact]
+    public void WithoutATargetAnEnemyRetargetsNearItsPointAndPlaysItsMotion()
+    {
+        var enemy = Enemy(new Vector2(3, 0));
+        enemy.target = null;
+        enemy.targetPos = new Vector2(10, 0);
+        Run(enemy.wait + 0.1f);
+        Assert.InRange(enemy.targetPos.x, 9, 11);
+        Assert.True(enemy.anim.GetBool("walk"));
+        var bare = new GameObject("Bare");
+        bare.SetActive(false);
+        bare.AddComponent<EnemyControl>();
+        Assert.NotNull(bare.GetComponent<Rigidbody2D>());
     }
 
     [Fact]
@@ -90,5 +109,8 @@ public class EnemyTests : GameTest
         Assert.Same(enemy, Spawn<EnemyControl>("Enemy"));
         Assert.Equal(new[] { 5f, 2.5f, 2, 1 }, new[] { enemy.maxlife, enemy.speed, enemy.damage, enemy.wait });
         Assert.Equal(5, enemy.GetComponent<LifeControl>().life.x);
+        EnemyControl.SetDanger(0, true);
+        EnemyControl.Danger(4);
+        Assert.Equal(new[] { 0.5f, 3 }, new[] { enemy.wait, enemy.speed });
     }
 }

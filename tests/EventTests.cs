@@ -64,9 +64,12 @@ public class EventTests : GameTest
     public void TheSceneReloadsAsAFreshStart()
     {
         var loader = Make<SceneLoader>();
+        var checkPoint = Make<CheckPointControl>("CheckPoint");
+        checkPoint.mainanim = checkPoint.gameObject.AddComponent<Animator>();
         SpawnManager.Despawn(SpawnManager.main.RespawnObj("Enemy"));
         Game.StoreOpen();
         Host.Step();
+        checkPoint.Activate();
         ArcadeController before = Game;
         loader.Reload();
         Host.Step();
@@ -81,6 +84,9 @@ public class EventTests : GameTest
         Assert.Equal(10, Game.coins);
         Assert.Equal(2, Player.level);
         Assert.True(PowerUpOption.main.gameObject.activeSelf);
+        Assert.Same(PowerUpOption.main, PopupClass.pops["PowerUpOption"]);
+        EventManager.LevelExit();
+        Assert.True(checkPoint.mainanim.GetBool("Active"));
         var enemy = SpawnManager.main.RespawnObj("Enemy");
         SpawnManager.Despawn(enemy);
         Assert.Same(enemy, SpawnManager.main.RespawnObj("Enemy"));

@@ -60,6 +60,11 @@ public class LevelObjectTests : GameTest
         Touch(item, Player);
         Assert.Single(PowerUpManager.main.activePowups);
         Assert.False(item.gameObject.activeSelf);
+        // A price of none still takes one power-up, so with none held the block stays.
+        PowerUpManager.main.UnLoadAll();
+        var gift = Block(BreakableObjControl.BreakType.item, 0);
+        Touch(gift, Player);
+        Assert.True(gift.gameObject.activeSelf);
 
         var timed = Block(BreakableObjControl.BreakType.timed, 3);
         Touch(timed, Player);
@@ -95,6 +100,12 @@ public class LevelObjectTests : GameTest
         Touch(life, Player);
         Assert.True(life.isOn);
         Assert.Equal(1, Player.life.life.x);
+        // Another body with a life pays with its own.
+        var enemy = Spawn<EnemyControl>("Enemy", new Vector2(3, 0));
+        Host.Step();
+        Touch(Switch(SwitchObjControl.SwitchType.life, 2), enemy);
+        Assert.Equal(1, enemy.GetComponent<LifeControl>().life.x);
+        Assert.Equal(1, Player.life.life.x);
 
         Touch(Switch(SwitchObjControl.SwitchType.maxLife, 2), Player);
         Assert.Equal(3, Player.life.life.z);
@@ -113,6 +124,9 @@ public class LevelObjectTests : GameTest
 
         Touch(Switch(SwitchObjControl.SwitchType.item, 1), Player);
         Assert.Empty(PowerUpManager.main.activePowups);
+        var free = Switch(SwitchObjControl.SwitchType.item, 0);
+        Touch(free, Player);
+        Assert.False(free.isOn);
     }
 
     [Fact]
@@ -124,7 +138,12 @@ public class LevelObjectTests : GameTest
         timed.transform.position = Player.transform.position;
         Touch(timed, Player);
         Assert.True(timed.isOn);
-        Run(2.5f);
+        // Entering again restarts the count.
+        Run(0.5f);
+        Touch(timed, Player);
+        Run(0.7f);
+        Assert.True(timed.isOn);
+        Run(1.3f);
         Assert.False(timed.isOn);
 
         var hold = Switch(SwitchObjControl.SwitchType.hold, 0);

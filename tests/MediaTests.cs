@@ -61,6 +61,10 @@ public class MediaTests : GameTest
         new GameObject("Fx").AddComponent<FxControl>().ScreenShake(1);
         Host.Step();
         Assert.NotEqual(still, Camera.transform.position);
+        // Dragging with no target drags from the camera's own place.
+        Camera.SetTarget(null);
+        Camera.SetDrag();
+        Host.Step();
     }
 
     [Fact]

@@ -64,4 +64,41 @@ public class PalTests : GameTest
         Assert.Equal(pal.maxLife, pal.life);
         Assert.Equal(new Vector3(0, -3.3f), pal.transform.position);
     }
+
+    [Fact]
+    public void WithoutACameraTargetTheCompanionStillClampsAndIsPushedAway()
+    {
+        var pal = Make<PalControl>("Pal");
+        pal.rigi = pal.gameObject.AddComponent<Rigidbody2D>();
+        pal.anim = pal.gameObject.AddComponent<Animator>();
+        pal.trigger = pal.gameObject.AddComponent<CircleCollider2D>();
+        Host.Step();
+        pal.rigi.velocity = Vector2.right * 50;
+        Host.Step(2);
+        Assert.Equal(pal.maxSpeed, pal.rigi.velocity.x);
+        pal.transform.position = new Vector3(8, 8);
+        pal.Push(2, new Vector3(7, 8));
+        Assert.Equal(new Vector2(2, 0), pal.rigi.velocity);
+    }
+
+    [Fact]
+    public void ABarkNeedsNoSourceAndItsOldTimerLeavesTheNextShotAlone()
+    {
+        var bark = Make<ProjectileControl>("Bark");
+        bark.rigi = bark.gameObject.AddComponent<Rigidbody2D>();
+        bark.speed = 5;
+        bark.maxLifeTime = 2;
+        bark.gameObject.SetActive(false);
+        var post = Make<BoxCollider2D>("Post");
+        for (int shot = 0; shot < 2; shot++)
+        {
+            Assert.True(bark.Shoot(null, Vector3.zero, null, Vector3.right * 10));
+            Run(0.5f);
+            Touch(bark, post);
+            Assert.False(bark.gameObject.activeSelf);
+        }
+        bark.Shoot(null, Vector3.zero, null, Vector3.right * 10);
+        Run(1.2f);
+        Assert.True(bark.gameObject.activeSelf);
+    }
 }

@@ -72,6 +72,8 @@ public class PickupTests : GameTest
         Assert.Equal(wrong + 1, Plays("Tap_Wrong"));
         Assert.True(Priced(PickUpPowerUp.PickType.item, 2).CheckPick());
         Assert.False(PowerUpManager.HasPowUp(oldest));
+        PowerUpManager.main.UnLoadAll();
+        Assert.False(Priced(PickUpPowerUp.PickType.item, 0).CheckPick());
     }
 
     [Fact]
@@ -80,6 +82,8 @@ public class PickupTests : GameTest
         PowerUpObj damage = PowerUpManager.allPowups.Find(p => p.name == "Damage_Up");
         PowerUpManager.main.statPowups = new System.Collections.Generic.List<PowerUpObj> { damage };
         for (int i = 0; i < 4; i++) PowerUpManager.AddPowUp(ScriptableObject.CreateInstance<PowerUpObj>());
+        // A combo above the number of stat power-ups still picks one.
+        Game.combo = 3;
         var stat = Priced(PickUpPowerUp.PickType.stat, 0);
         stat.powerUp = PowerUpManager.main.activePowups[4].powObj;
         Assert.True(stat.CheckPick());

@@ -33,6 +33,32 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void ASwipeMovesOnceAirTimeIsInSecondsAndANoughtSpeedStaysOne()
+    {
+        var motion = Player.motion;
+        motion.rigi.velocity = Vector2.zero;
+        motion.jumptime = 0;
+        Input.SetAxis("Horizontal", 0.5f);
+        EventManager.InputHoldSwipe();
+        Assert.Equal(4, motion.rigi.velocity.x);
+        Input.SetAxis("Horizontal", 0);
+
+        motion.rigi.velocity = Vector2.zero;
+        Player.transform.position = new Vector3(0, 40);
+        motion.jumptime = 0;
+        Run(1);
+        Assert.Equal(1, motion.jumptime, 2);
+
+        var still = Make<PlayerMotionControl>();
+        still.anim = still.gameObject.AddComponent<Animator>();
+        still.bod = still.transform;
+        still.gameObject.AddComponent<Rigidbody2D>();
+        Host.Step();
+        still.ReStat();
+        Assert.Equal(1, still.speedUp);
+    }
+
+    [Fact]
     public void LifeTakesHitsWithACooldownHealsToTheMaxPushesAndDies()
     {
         var life = Player.life;

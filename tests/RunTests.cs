@@ -110,7 +110,7 @@ public class RunTests : GameTest
         Host.Step(4);
         Assert.NotEqual(camera, CameraControl.main.transform.position);
         Assert.Equal(1, Plays("Fart"));
-        Run(0.1f);
+        Run(1);
         Assert.False(enemy.gameObject.activeSelf);
         Run(5);
         Assert.Equal("HUB", Game.gameLevel.name);
