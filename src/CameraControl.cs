@@ -99,8 +99,8 @@ public class CameraControl : MonoBehaviour{
         } else {
             // Without a background the bounds are made very large so clamping has little effect.
             bounds.SetMinMax(new Vector2(-100000f, -100000f), new Vector2(100000f, 100000f));
-            bounds.extents.Set(10000f, 10000, 1f);
-            bounds.center.Set(0f, 0f, 0f);
+            bounds.extents = new Vector3(10000f, 10000, 1f);
+            bounds.center = Vector3.zero;
         }
     }
     //Controls

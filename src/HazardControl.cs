@@ -131,7 +131,8 @@ public class HazardControl : MonoBehaviour
     {
         // The gizmo turns red when the last angle checked fell inside the cutoff.
         Gizmos.color = newAngle < angleCutoff ? Color.red : Color.black;
-        Gizmos.DrawCube(targetCheck != null ? targetCheck.transform.position : (Vector3)dir , Vector2.one * .5f);
+        // dir holds a world point once Start has run; before that the hazard's own point is used.
+        Gizmos.DrawCube(targetCheck != null ? targetCheck.transform.position : (Vector3)(dir != Vector2.zero ? dir : (Vector2)transform.position) , Vector2.one * .5f);
     }
 
 }

@@ -56,8 +56,8 @@ public class LifeControl : MonoBehaviour, IDamage
     }
     public void HealOverTime()
     {
-        // Starts the coroutine by name, so it runs the three-parameter overload with no arguments.
-        StartCoroutine("HealOverTime");
+        // Heals one point a second until life is full.
+        StartCoroutine(HealOverTime(life.z - life.x, 1, 1));
     }
     IEnumerator HealOverTime(float duration, float amount, float speed)
     {

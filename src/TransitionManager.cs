@@ -113,7 +113,8 @@ public class TransitionManager : MonoBehaviour
         wipeImage.material.SetInt("_Flip", 1);
         wipeImage.material.SetFloat("_AlphaCut", 0);
 
-        // Disabling the Image ends either loop early; WipeClose still runs.
+        // Disabling the Image ends either loop early; a callback not yet run still runs, then
+        // WipeClose.
         while(wipeImage.enabled)
         {
             wipevalue = Mathf.Clamp(wipevalue+speed, 0, 1);
@@ -126,6 +127,7 @@ public class TransitionManager : MonoBehaviour
             }
             yield return new WaitForFixedUpdate();
         }
+        WipeWait();
         WipeClose();
     }
 
@@ -140,7 +142,7 @@ public class TransitionManager : MonoBehaviour
 
     public void WipeClose()
     {
-        // Clearing CallBack here drops a pending callback if delayTime outlasts the second pass.
+        // Clears CallBack; WipeIn runs a pending one before it closes.
         CallBack = null;
         wiping = false;
         wipeImage.material.SetInt("_Flip", 0);

@@ -21,6 +21,7 @@ public class MediaTests : GameTest
     public void WithoutABackgroundTheCameraKeepsItsSizeAndFollows()
     {
         Camera.SetBoundsToBg(null);
+        Assert.Equal(new Vector3(10000, 10000, 1), Camera.bounds.extents);
         Camera.SetOrthoSize();
         Assert.Equal(Camera.zoomStart * 0.5f, UnityEngine.Camera.main.orthographicSize);
         Player.transform.position = new Vector3(500, 300);

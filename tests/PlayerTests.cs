@@ -68,6 +68,10 @@ public class PlayerTests : GameTest
         Run(1.1f);
         life.Hurt(1, Vector3.zero);
         Assert.Equal(1, life.life.x);
+        // Healing over time gives a point a second.
+        life.HealOverTime();
+        Run(1.1f);
+        Assert.Equal(3, life.life.x);
         life.Heal(10);
         Assert.Equal(5, life.life.x);
         Player.motion.rigi.velocity = Vector2.zero;
