@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 5 and 6: score, coins, experience, the ExpGate and the level-up shop.
+// Score, coins, experience, the ExpGate and the level-up shop.
 public class EconomyTests : GameTest
 {
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 4: enemies move, attack by touch, stomp or shot, bounce off walls, scale with danger and die.
+// Enemies move, attack by touch, stomp or shot, bounce off walls, scale with danger and die.
 public class EnemyTests : GameTest
 {
     static EnemyControl Enemy(Vector2 at)

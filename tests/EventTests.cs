@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Jobs 22 to 25: named events, the inspector's event caller and receiver, date cooldowns, scene reload
+// Named events, the inspector's event caller and receiver, date cooldowns, scene reload
 // and the random animation start.
 public class EventTests : GameTest
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 10: the player's gun charges and fires, takes upgrades, adds and drops guns; particle hits hurt.
+// The player's gun charges and fires, takes upgrades, adds and drops guns; particle hits hurt.
 public class GunTests : GameTest
 {
     // Shots leave particles that live long enough to be counted.

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// Job 17: taps, holds, swipes and the right button; touch pointer directions.
+// Taps, holds, swipes and the right button; touch pointer directions.
 public class InputTests : GameTest
 {
     int taps, downs, swipes, holds;

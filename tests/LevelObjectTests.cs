@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Job 19: breakable blocks, switches, custom platforms, pegs, hazards, checkpoints, bounce, snap and waypoints.
+// Breakable blocks, switches, custom platforms, pegs, hazards, checkpoints, bounce, snap and waypoints.
 public class LevelObjectTests : GameTest
 {
     static BreakableObjControl Block(BreakableObjControl.BreakType type, int hits)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 14, 15, 16: the camera, audio by name, and particles by name.
+// The camera, audio by name, and particles by name.
 public class MediaTests : GameTest
 {
     static CameraControl Camera => CameraControl.main;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 20: the companion follows, jumps, charges, shoots enemies seen through its relay, dies and revives.
+// The companion follows, jumps, charges, shoots enemies seen through its relay, dies and revives.
 public class PalTests : GameTest
 {
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 8: pickups for life, exp and coins, and power-ups priced in exp, coins, life, items or stats.
+// Pickups for life, exp and coins, and power-ups priced in exp, coins, life, items or stats.
 public class PickupTests : GameTest
 {
     static PickUpPowerUp Priced(PickUpPowerUp.PickType price, int value)

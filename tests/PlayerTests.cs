@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 9: the player runs, jumps, lands, takes and heals life, levels up and respawns.
+// The player runs, jumps, lands, takes and heals life, levels up and respawns.
 public class PlayerTests : GameTest
 {
     [Fact]

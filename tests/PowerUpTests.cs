@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 7: power-ups held, upgraded, sold, charged by events, and every effect EffectTrigger runs.
+// Power-ups held, upgraded, sold, charged by events, and every effect EffectTrigger runs.
 public class PowerUpTests : GameTest
 {
     static PowerUpObj Power(string name) => PowerUpManager.allPowups.Find(p => p.name == name);

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 2, 11, 12, 13: starting a run, the timer and waves, pause, game over and clearing a level.
+// Starting a run, the timer and waves, pause, game over and clearing a level.
 public class RunTests : GameTest
 {
     static TimeSpan Timer() => TimeSpan.ParseExact(Hud("TimerTxt"), @"mm\:ss", null);

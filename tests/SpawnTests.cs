@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 3: the pool, and the spawners.
+// The pool, and the spawners.
 public class SpawnTests : GameTest
 {
     static int Coins() => UnityEngine.Object.FindObjectsOfType<PickupControl>().Count(p => p.name == "PickUpCoins");

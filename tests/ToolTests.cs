@@ -3,7 +3,7 @@ using UnityEngine.Rendering;
 using UnityEngine.U2D;
 using Xunit;
 
-// Job 21: the level building tools, called as the inspector calls them.
+// The level building tools, called as the inspector calls them.
 public class ToolTests : GameTest
 {
     static T Part<T>(Component parent, string name) where T : Component

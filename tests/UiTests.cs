@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 18: UI by name, the level background, popups, the hold button and the typewriter.
+// UI by name, the level background, popups, the hold button and the typewriter.
 public class UiTests : GameTest
 {
     [Fact]
