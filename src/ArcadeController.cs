@@ -38,7 +38,7 @@ public class ArcadeController : MonoBehaviour
 
 
 
-    public float ExpByTarget() => (float)player.ExpFill / (float)player.ExpMax;
+    public float ExpByTarget() => player.ExpFill / player.ExpMax;
     float ExpByLevel() => player.baseExp * Mathf.Pow(player.level, 0.7f);
     int enemyCount;
     float expExtra = 1;
@@ -135,10 +135,10 @@ public class ArcadeController : MonoBehaviour
         mainDisplay.SetFill("ExpBar", player.ExpFill);
         // Cutout is the ratio ExpMax/expNow once experience overflows the bar. Example: 50/100
         // gives 0.5. A value of 1.1 means the bar is not overflowed.
-        mainDisplay.SetMat("ExpFlame", "_CutOut", player.expNow > player.ExpMax ? (float)player.ExpMax / (float)player.expNow : 1.1f);
+        mainDisplay.SetMat("ExpFlame", "_CutOut", player.expNow > player.ExpMax ? player.ExpMax / player.expNow : 1.1f);
         // Below the maximum this shows "now/max". At or above it shows the multiple, for example
         // 250/100 as "X2.5".
-        mainDisplay.SetText(player.expNow < player.ExpMax ? player.expNow.ToString("F0") + "/" + player.ExpMax.ToString("F0") : "<incr>" + "X" + ((float)player.expNow / (float)player.ExpMax).ToString("F1"), "ExpTxt");
+        mainDisplay.SetText(player.expNow < player.ExpMax ? player.expNow.ToString("F0") + "/" + player.ExpMax.ToString("F0") : "<incr>" + "X" + (player.expNow / player.ExpMax).ToString("F1"), "ExpTxt");
         mainDisplay.SetText(levelWaves.Length != 0 ? mainDisplay.GetText("TimerTxt") : "", "TimerTxt");
     }
     #endregion
@@ -279,7 +279,7 @@ public class ArcadeController : MonoBehaviour
     {
         enemyCount = FindObjectsOfType<EnemyControl>().Length;
         // Combo is rounded up. Example: combo 1.2 with value 10 adds 20.
-        scoreValue += value * (int)Mathf.CeilToInt(combo);
+        scoreValue += value * Mathf.CeilToInt(combo);
         Drops(obj.position, value);
     }
 

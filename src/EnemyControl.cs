@@ -216,14 +216,14 @@ public class EnemyControl : MonoBehaviour, ISpawnable,ICollidable {
         direction = (target != null) ? target.position : direction;
         switch (attackNow.move) {
             case AttackType.Motion.fly:
-                return (target == null) ? (Vector2)(direction + UnityEngine.Random.onUnitSphere * attackNow.targetDis) : direction;
+                return (target == null) ? direction + UnityEngine.Random.onUnitSphere * attackNow.targetDis : direction;
             case AttackType.Motion.hover:
-                return (target == null) ? ((Vector2)(direction + (UnityEngine.Random.Range(0, 2) == 1 ? Vector3.right : Vector3.left) * attackNow.targetDis)) :
-                    ((Vector2)(direction + Vector3.up * attackNow.targetDis));
+                return (target == null) ? direction + (UnityEngine.Random.Range(0, 2) == 1 ? Vector3.right : Vector3.left) * attackNow.targetDis :
+                    direction + Vector3.up * attackNow.targetDis;
         }
-        if (attackNow.type == AttackType.Type.stomp) return (Vector2)(direction + (UnityEngine.Random.Range(0, 2) == 1 ? Vector3.right : Vector3.left) * attackNow.targetDis);
+        if (attackNow.type == AttackType.Type.stomp) return direction + (UnityEngine.Random.Range(0, 2) == 1 ? Vector3.right : Vector3.left) * attackNow.targetDis;
         // Without a target, moves one unit left or right at random.
-        return (target == null) ? (Vector2)(direction + (UnityEngine.Random.Range(0, 2) == 1 ? Vector3.right : Vector3.left)) : direction;
+        return (target == null) ? direction + (UnityEngine.Random.Range(0, 2) == 1 ? Vector3.right : Vector3.left) : direction;
     }
     //IC
     public void Collision(Collider2D collider, Collision2D collision, string keyword) {

@@ -88,7 +88,7 @@ public class LifeControl : MonoBehaviour, IDamage
         
         // The push is away from the source plus a fixed upward force of 300, and the damage
         // argument is unused.
-        rigi?.AddForce((Vector2)((transform.position - position) * 20 + Vector3.up * 300));
+        rigi?.AddForce((transform.position - position) * 20 + Vector3.up * 300);
     }
     public void Kill()
     {

@@ -77,7 +77,7 @@ public class PalControl : MonoBehaviour, IDamage, ICollidable
         transform.localScale = rigi.velocity.normalized.x == 0? transform.localScale : Vector3.up + (Vector3.right * (rigi.velocity.normalized.x > 0 ? 1: -1));
         // Moves the camera target ahead of motion, mostly sideways: 0.95 of x velocity and 0.25 of
         // y, eased 15% per step.
-        if (target != null) target.transform.position = Vector3.Lerp(transform.position, (Vector3)((Vector2)transform.position + (rigi.velocity * 0.25f + (rigi.velocity * Vector2.right * 0.7f))),0.15f);
+        if (target != null) target.transform.position = Vector3.Lerp(transform.position, (Vector2)transform.position + (rigi.velocity * 0.25f + (rigi.velocity * Vector2.right * 0.7f)),0.15f);
 
 
         rigi.velocity = new Vector2(Mathf.Clamp(rigi.velocity.x, -maxSpeed, maxSpeed), rigi.velocity.y);

@@ -35,7 +35,7 @@ public class PickupControl : MonoBehaviour,ISpawnable
         // Stops the timed despawn set in Respawn before despawning now.
         CancelInvoke("Despawn");
         // The particle count equals value truncated to an int.
-        ParticleManager.main.Emit(pName, (Vector2)transform.position, (int)value);
+        ParticleManager.main.Emit(pName, transform.position, (int)value);
         AudioPlayer.main.Play(sfx);
 
         Despawn();

@@ -192,7 +192,7 @@ public class PlayerMotionControl : MonoBehaviour
 
     public void Push() {
 
-        rigi.velocity = rigi.velocity * (Vector2)Vector2Int.up *2 + rigi.velocity * Vector2.left;
+        rigi.velocity = rigi.velocity * Vector2.up *2 + rigi.velocity * Vector2.left;
     }
 
     void Grounded() {

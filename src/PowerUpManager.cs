@@ -498,7 +498,7 @@ public class PowerUpManager : MonoBehaviour
             case "ItemValue":
                 // The power is truncated to an integer before multiplying. A power below 1 sets
                 // the cost to 0.
-                effect.powUp.cost = (int)(effect.powUp.cost * (int)effect.power);
+                effect.powUp.cost = effect.powUp.cost * (int)effect.power;
             break;
             case "RandomPowerUp":
                 // It may roll a power-up already held, which upgrades it, or fail with no message
