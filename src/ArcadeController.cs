@@ -59,9 +59,7 @@ public class ArcadeController : MonoBehaviour
         manager = this;
         // Seeds Unity's random generator from today's UTC date alone, so every run on the same day
         // draws the same sequence of spawns and drops.
-        var d = System.DateTime.UtcNow;
-        d = d.Date;
-        UnityEngine.Random.InitState(d.GetHashCode());
+        UnityEngine.Random.InitState(System.DateTime.UtcNow.Date.GetHashCode());
     }
     void Start()
     {

@@ -24,8 +24,7 @@ public class ParticleManager : MonoBehaviour
         // Only the first instance becomes main; later ones still load their own copies.
         if(main == null) main = this;
 
-        Object[] rp = Resources.LoadAll("Particles", typeof(GameObject));
-        foreach (GameObject obj in rp)
+        foreach (GameObject obj in Resources.LoadAll("Particles", typeof(GameObject)))
         {
             GameObject newObj = Instantiate(obj, Vector3.zero, Quaternion.identity, transform);
             newObj.name = obj.name;

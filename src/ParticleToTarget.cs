@@ -19,8 +19,6 @@ public class ParticleToTarget : MonoBehaviour
         system = (system == null) ? GetComponent<ParticleSystem>() : system;
         // The component disables itself when no particle system is found.
         enabled = (system != null);
-        if (!enabled) { return; }
-        var emission = system.emission;
     }
 
     // Update is called once per frame
