@@ -433,8 +433,8 @@ public class ArcadeController : MonoBehaviour
     public void SpawnOverTimeLvl()
     {
         // wave is 1-based, but it is used directly as an index and clamped to the last entry.
-        int l = Mathf.Clamp(wave, 0, levelWaves.Length - 1);
-        StartCoroutine(SpawnOverTime(levelWaves[l].spawns, levelWaves[l].spawns.Length - 1, 0.3f, false, false, false));
+        int waveId = Mathf.Clamp(wave, 0, levelWaves.Length - 1);
+        StartCoroutine(SpawnOverTime(levelWaves[waveId].spawns, levelWaves[waveId].spawns.Length - 1, 0.3f, false, false, false));
     }
 
     /// <summary>

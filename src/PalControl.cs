@@ -134,17 +134,17 @@ public class PalControl : MonoBehaviour, IDamage, ICollidable
         charge += charge > shootWait && isGrounded == 0 ? 0: Time.deltaTime;
     }
 
-    void Shoot(GameObject targetPos)
+    void Shoot(GameObject targetObj)
     {
 
         // Non-spray bullets stop after the first successful shot; spray bullets all try to fire.
-        foreach (ProjectileControl a in bullets) {
-            if (a.Shoot(gameObject, transform.position + (Vector3.up * 1.2f), targetPos, targetPos.transform.position)){
+        foreach (ProjectileControl bullet in bullets) {
+            if (bullet.Shoot(gameObject, transform.position + (Vector3.up * 1.2f), targetObj, targetObj.transform.position)){
                 charge = 0;
                 anim.SetTrigger("Shoot");
                 AudioPlayer.main.Play("Bark");
                 ParticleManager.main.Play("FallLand", transform.position, Vector2.zero);
-                if (!a.spray) { break;  }
+                if (!bullet.spray) { break;  }
             }
         }
     }

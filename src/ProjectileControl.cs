@@ -56,7 +56,7 @@ public class ProjectileControl : MonoBehaviour, IDamage
     public string particleName;
     public string sfxName;
     IDamage newDamage;
-    int i;
+    int orbitPoint;
 
     void Awake()
     {
@@ -172,8 +172,8 @@ public class ProjectileControl : MonoBehaviour, IDamage
         {
             // Steps through nine points 40 degrees apart around the target, wrapping from 8 back
             // to 0.
-            i = i + 1 > 8 ? 0 : i + 1;
-            targetPos = (targetObj != null ? targetObj.transform.position : targetPos) + Quaternion.AngleAxis(40 * i, Vector3.forward) * Vector3.right * accuracy;
+            orbitPoint = orbitPoint + 1 > 8 ? 0 : orbitPoint + 1;
+            targetPos = (targetObj != null ? targetObj.transform.position : targetPos) + Quaternion.AngleAxis(40 * orbitPoint, Vector3.forward) * Vector3.right * accuracy;
         }
         else
         {

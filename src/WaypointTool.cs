@@ -75,11 +75,11 @@ public class WaypointTool : MonoBehaviour
 
         if (newSpline != null)
         {
-            Spline newSpline2 = newSpline.GetComponent<SpriteShapeController>().spline;
-            getArray = new Vector2[newSpline2.GetPointCount()];
+            Spline spline = newSpline.GetComponent<SpriteShapeController>().spline;
+            getArray = new Vector2[spline.GetPointCount()];
             for (int p = 0; p < getArray.Length; p++)
             {
-                getArray[p] = newSpline2.GetPosition(p);
+                getArray[p] = spline.GetPosition(p);
             }
         }
         else
