@@ -75,7 +75,7 @@ public class WaypointTool : MonoBehaviour
 
         if (newSpline != null)
         {
-            Spline spline = newSpline.GetComponent<SpriteShapeController>().spline;
+            Spline spline = newSpline.spline;
             getArray = new Vector2[spline.GetPointCount()];
             for (int p = 0; p < getArray.Length; p++)
             {
